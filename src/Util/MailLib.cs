@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.Text;
 using System.Net.Mail;
@@ -72,8 +73,8 @@ namespace Velveria.Framework.Util
             message.IsBodyHtml = true;
 
 
-            // Connects to the literal host name "ip" without TLS.
-            SmtpClient smtp = new SmtpClient("ip", _port);
+            // The host comes from the LocalSmtpHost appSetting; no TLS.
+            SmtpClient smtp = new SmtpClient(ConfigurationManager.AppSettings["LocalSmtpHost"], _port);
 
             smtp.UseDefaultCredentials = false;
             smtp.EnableSsl = false;
@@ -108,9 +109,7 @@ namespace Velveria.Framework.Util
                 message.IsBodyHtml = true;
                 message.BodyEncoding = System.Text.Encoding.UTF8;
 
-                // Port 465 with EnableSsl is implicit TLS, which SmtpClient only supports as
-                // STARTTLS, so this connection can fail.
-                SmtpClient smtp2 = new SmtpClient("smtp.gmail.com", 465);
+                SmtpClient smtp2 = new SmtpClient("smtp.gmail.com", 587);
                 smtp2.UseDefaultCredentials = false;
                 smtp2.EnableSsl = true;
                 smtp2.DeliveryMethod = SmtpDeliveryMethod.Network;

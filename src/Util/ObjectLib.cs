@@ -34,7 +34,7 @@ namespace Velveria.Framework.Util
                 {
                     hddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[0][i].ToString(), ds.Tables[0].Rows[1][i].ToString())
+                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString())
                     );
                 }
                 // Resetting the index before marking the match leaves exactly one selected item,
@@ -59,7 +59,7 @@ namespace Velveria.Framework.Util
                 {
                     hddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[0][i].ToString(), ds.Tables[0].Rows[1][i].ToString())
+                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString())
                     );
                 }
             }
@@ -81,7 +81,7 @@ namespace Velveria.Framework.Util
                 {
                     ddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[0][i].ToString(), ds.Tables[0].Rows[1][i].ToString())
+                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString())
                     );
                 }
                 // A DropDownList cannot render with more than one selected item, so the old index
@@ -107,7 +107,7 @@ namespace Velveria.Framework.Util
                 {
                     ddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[0][i].ToString(), ds.Tables[0].Rows[1][i].ToString())
+                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString())
                     );
                 }
             }
@@ -122,7 +122,7 @@ namespace Velveria.Framework.Util
                 {
                     ddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[0][i].ToString(), dt.Rows[1][i].ToString())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][0].ToString(), dt.Rows[i][1].ToString())
                     );
                 }
             }

@@ -3,12 +3,8 @@ using System.Reflection;
 using System.Data.SqlClient;
 using System.Data;
 using Velveria.Framework.Database;
-using Velveria.Framework.DataObject.Common;
 using Velveria.Framework.Manager;
 using Velveria.Framework.DataValue.Log;
-using Velveria.Framework.Define;
-using Velveria.Framework.Class;
-using Velveria.Framework.Library;
 
 namespace Velveria.Framework.DataValue.AppSetting
 {

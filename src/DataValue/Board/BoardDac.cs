@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Data.SqlClient;
 using Velveria.Framework.Database;
 using Velveria.Framework.Manager;
-using Velveria.Framework.Utility;
 
 namespace Velveria.Framework.DataValue.Board
 {

@@ -24,7 +24,7 @@ namespace Velveria.Framework.DataValue.Log
             LogDB = SettingMgr.GetDBConn(EnumMgr.DB.TimeLog);
         }
 
-        public void Usp_Web_Log_insert(int ResultCode, string Log_Contents, string Log_Message, string Log_Category, string Log_Type, string Log_URL, string Log_Post, string Log_Querystring, string Log_IP)
+        public void Usp_Web_Log_insert(int ResultCode, string Log_Contents, string Log_Message, string Log_Category, string Log_Type, string Log_URL, string Log_Post = "", string Log_Querystring = "", string Log_IP = "")
         {
             try
             {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 using System.Diagnostics;
-using Velveria.Framework.Utility;
 using Velveria.Framework.Manager;
 using Velveria.Framework.Database;
 
