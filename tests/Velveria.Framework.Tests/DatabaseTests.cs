@@ -133,6 +133,30 @@ namespace Velveria.Framework.Tests
             Assert.Equal(0, returnValue);
         }
 
+        private static SqlParameter Output(string name, SqlDbType type)
+        {
+            return new SqlParameter(name, type) { Direction = ParameterDirection.Output };
+        }
+
+        [Fact]
+        public void ReturnsOutputValuesInOrder()
+        {
+            WebContext.Begin();
+            DacMgr db = new DacMgr(EnumMgr.DB.Account);
+            string phone = Accounts.NewPhone();
+            object[] outputs;
+            int returnValue;
+            for (int count = 1; count <= 2; count++)
+            {
+                SqlParameter[] inputs = { new SqlParameter("@auth_Type", 1), new SqlParameter("@auth_phone", phone), new SqlParameter("@auth_num", "123456") };
+                SqlParameter[] declared = { Output("@auth_count", SqlDbType.Int), Output("@resultCode", SqlDbType.Int), Output("@block_endDate", SqlDbType.DateTime), Output("@auth_idx", SqlDbType.Int) };
+                if (count == 1) db.RunProcedure("Usp_Web_Set_Auth_Insert", inputs, declared, out outputs);
+                else db.RunProcedure("Usp_Web_Set_Auth_Insert", inputs, declared, out outputs, out returnValue);
+                Assert.Equal(new object[] { count, 1, DBNull.Value }, new[] { outputs[0], outputs[1], outputs[2] });
+                Assert.True((int)outputs[3] > 0);
+            }
+        }
+
         [Fact]
         public void AFailedCallLeavesTheConnectionOpen()
         {
