@@ -97,6 +97,40 @@ CREATE TABLE User_Shop (
     PRIMARY KEY (u_idx, shop_idx)
 );
 
+CREATE TABLE AppVersion (
+    os_type             VARCHAR(20) NOT NULL,
+    version             VARCHAR(20) NOT NULL,
+    version_update_date DATETIME NOT NULL,
+    version_desription  VARCHAR(500),
+    version_status      VARCHAR(10) NOT NULL,
+    version_display     VARCHAR(20) NOT NULL,
+    PRIMARY KEY (os_type, version)
+);
+
+-- Minutes credited by check-ins.
+CREATE TABLE History_Min (
+    history_idx INT AUTO_INCREMENT PRIMARY KEY,
+    u_idx       INT NOT NULL,
+    shop_idx    INT NOT NULL,
+    check_idx   INT NOT NULL,
+    setMin      INT NOT NULL,
+    del_yn      CHAR(1) NOT NULL DEFAULT 'N',
+    regdate     DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- Coins in (exchange) and out (use at a shop, coupon, donation); coin is signed.
+CREATE TABLE History_Coin (
+    history_idx  INT AUTO_INCREMENT PRIMARY KEY,
+    u_idx        INT NOT NULL,
+    shop_idx     INT,
+    history_type VARCHAR(10) NOT NULL,
+    min          INT NOT NULL DEFAULT 0,
+    coin         INT NOT NULL,
+    total_coin   INT NOT NULL,
+    del_yn       CHAR(1) NOT NULL DEFAULT 'N',
+    regdate      DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
 CREATE VIEW View_Userinfo AS
 SELECT u.u_idx, u.email, u.regdate, u.phone, u.device_id, u.app_id, u.u_status, u.DeleteRequestDate, u.DeleteCompleteDate,
        u.addr, u.birth_Year, u.birth_Month, u.birth_Day, u.sex, u.os_type, u.min, u.coin,
@@ -112,6 +146,25 @@ INSERT INTO ZipCode (zipcode, si, gu, dong) VALUES
 ('03187', '서울특별시', '종로구', '종로1가'),
 ('48058', '부산광역시', '해운대구', '우동'),
 ('47285', '부산광역시', '부산진구', '부전동');
+
+INSERT INTO Shopinfo (shop_idx, shop_name, shop_category, shop_type, shop_password, coin_rate, shop_status, latitude, longitude, addr, tel, shop_logo, shop_desc) VALUES
+(1, '카페 벨베리아 명동', 'cafe', 'partner', '1111', 10, 'Y', 37.5636, 126.9826, '서울특별시 중구 명동길 1', '02-111-1111', '/logo/1.png', '명동의 조용한 카페'),
+(2, '북카페 종로', 'cafe', 'partner', '2222', 5, 'Y', 37.5704, 126.9830, '서울특별시 종로구 종로 2', '02-222-2222', '/logo/2.png', '책과 커피'),
+(3, '브런치 역삼', 'restaurant', 'partner', '3333', 20, 'Y', 37.5006, 127.0364, '서울특별시 강남구 테헤란로 3', '02-333-3333', '/logo/3.png', '브런치 전문점'),
+(4, '해운대 베이커리', 'bakery', 'general', '4444', 10, 'Y', 35.1631, 129.1635, '부산광역시 해운대구 우동 4', '051-444-4444', '/logo/4.png', '바닷가 빵집'),
+(5, '휴업 카페', 'cafe', 'general', '5555', 10, 'N', 37.5650, 126.9800, '서울특별시 중구 을지로 5', '02-555-5555', '/logo/5.png', '휴업 중');
+
+INSERT INTO Beacon (beacon_uuid, major, minor, shop_idx) VALUES
+('E2C56DB5-DFFB-48D2-B060-D0F5A71096E0', '1', '1', 1),
+('E2C56DB5-DFFB-48D2-B060-D0F5A71096E0', '1', '2', 2),
+('E2C56DB5-DFFB-48D2-B060-D0F5A71096E0', '1', '3', 3),
+('E2C56DB5-DFFB-48D2-B060-D0F5A71096E0', '2', '1', 4),
+('E2C56DB5-DFFB-48D2-B060-D0F5A71096E0', '9', '9', 5);
+
+INSERT INTO AppVersion (os_type, version, version_update_date, version_desription, version_status, version_display) VALUES
+('ios', '2.0.0', '2014-09-01', '첫 버전', 'old', '2.0'),
+('ios', '2.1.0', '2014-10-15', '쿠폰 추가', 'current', '2.1'),
+('android', '2.3.1', '2014-10-20', '기부 추가', 'current', '2.3.1');
 
 DELIMITER //
 
@@ -374,6 +427,221 @@ END //
 CREATE PROCEDURE usp_Web_Get_ZipCode_GU_List(IN p_si VARCHAR(50))
 BEGIN
     SELECT DISTINCT z.gu FROM ZipCode z WHERE z.si = p_si ORDER BY z.gu;
+END //
+
+-- ---------------------------------------------------------------- check-in, settings, app version
+
+-- A beacon of an open shop starts a visit (ending the user's other open visits) and returns its key.
+CREATE PROCEDURE Usp_Web_Set_Check_Insert(IN p_u_idx INT, IN p_beacon_uuid VARCHAR(50), IN p_Major VARCHAR(10), IN p_Minor VARCHAR(10),
+    IN p_check_ip VARCHAR(50), IN p_la VARCHAR(20), IN p_lo VARCHAR(20), IN p_gps_enable VARCHAR(1),
+    OUT p_shop_idx INT, OUT p_nowDate DATETIME, OUT p_check_certkey VARCHAR(50), OUT p_shop_name VARCHAR(50), OUT p_ReturnCode INT)
+proc: BEGIN
+    DECLARE v_status CHAR(1);
+    SET p_shop_idx = 0, p_nowDate = NOW(), p_check_certkey = NULL, p_shop_name = NULL;
+    SELECT s.shop_idx, s.shop_name, s.shop_status INTO p_shop_idx, p_shop_name, v_status
+    FROM Beacon b JOIN Shopinfo s ON s.shop_idx = b.shop_idx
+    WHERE b.beacon_uuid = p_beacon_uuid AND b.major = p_Major AND b.minor = p_Minor;
+    IF v_status IS NULL THEN SET p_ReturnCode = -60000; LEAVE proc; END IF;
+    IF v_status <> 'Y' THEN SET p_ReturnCode = -70006; LEAVE proc; END IF;
+    IF NOT EXISTS (SELECT 1 FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1)) THEN SET p_ReturnCode = -40000; LEAVE proc; END IF;
+    UPDATE Shop_Check c SET c.end_date = p_nowDate WHERE c.u_idx = p_u_idx AND c.end_date IS NULL;
+    SET p_check_certkey = REPLACE(UUID(), '-', '');
+    INSERT INTO Shop_Check (u_idx, shop_idx, check_certkey, check_ip, la, lo, gps_enable, start_date, last_date)
+    VALUES (p_u_idx, p_shop_idx, p_check_certkey, p_check_ip, p_la, p_lo, p_gps_enable, p_nowDate, p_nowDate);
+    SET p_ReturnCode = 1;
+END //
+
+-- Credits the whole minutes since the visit's last credit to the visit, the shop's minutes and the
+-- user; p_close ends the visit. Exchangeable when the shop's minutes reach its coin rate; the popup
+-- opens when this credit made them reach it.
+CREATE PROCEDURE Sp_Check_Credit(IN p_u_idx INT, IN p_beacon_uuid VARCHAR(50), IN p_Major VARCHAR(10), IN p_Minor VARCHAR(10),
+    IN p_check_certkey VARCHAR(50), IN p_close BOOLEAN, OUT p_code INT, OUT p_shop_idx INT, OUT p_shop_name VARCHAR(50), OUT p_setMin INT,
+    OUT p_TotalCheckMin INT, OUT p_UserMin INT, OUT p_nowDate DATETIME, OUT p_Exchangeable_Min INT, OUT p_coin_rate INT,
+    OUT p_popup VARCHAR(1), OUT p_exchange_yn CHAR(1))
+proc: BEGIN
+    DECLARE v_check INT;
+    DECLARE v_last DATETIME;
+    SET p_shop_idx = NULL, p_nowDate = NOW(), p_setMin = 0;
+    SELECT s.shop_idx, s.shop_name, s.coin_rate INTO p_shop_idx, p_shop_name, p_coin_rate
+    FROM Beacon b JOIN Shopinfo s ON s.shop_idx = b.shop_idx
+    WHERE b.beacon_uuid = p_beacon_uuid AND b.major = p_Major AND b.minor = p_Minor;
+    IF p_shop_idx IS NULL THEN SET p_code = -60000; LEAVE proc; END IF;
+    SELECT c.check_idx, c.last_date INTO v_check, v_last FROM Shop_Check c
+    WHERE c.u_idx = p_u_idx AND c.shop_idx = p_shop_idx AND c.check_certkey = p_check_certkey AND c.end_date IS NULL;
+    IF v_check IS NULL THEN SET p_code = -10000; LEAVE proc; END IF;
+
+    SET p_setMin = TIMESTAMPDIFF(MINUTE, v_last, p_nowDate);
+    UPDATE Shop_Check c SET c.total_min = c.total_min + p_setMin, c.last_date = v_last + INTERVAL p_setMin MINUTE,
+        c.end_date = IF(p_close, p_nowDate, NULL)
+    WHERE c.check_idx = v_check;
+    INSERT INTO User_Shop (u_idx, shop_idx, min) VALUES (p_u_idx, p_shop_idx, p_setMin) ON DUPLICATE KEY UPDATE min = min + p_setMin;
+    UPDATE Userinfo u SET u.min = u.min + p_setMin WHERE u.u_idx = p_u_idx;
+    IF p_setMin > 0 THEN
+        INSERT INTO History_Min (u_idx, shop_idx, check_idx, setMin) VALUES (p_u_idx, p_shop_idx, v_check, p_setMin);
+    END IF;
+
+    SELECT c.total_min INTO p_TotalCheckMin FROM Shop_Check c WHERE c.check_idx = v_check;
+    SELECT u.min INTO p_UserMin FROM Userinfo u WHERE u.u_idx = p_u_idx;
+    SELECT us.min INTO p_Exchangeable_Min FROM User_Shop us WHERE us.u_idx = p_u_idx AND us.shop_idx = p_shop_idx;
+    SET p_exchange_yn = IF(p_Exchangeable_Min >= p_coin_rate, 'Y', 'N');
+    SET p_popup = IF(p_Exchangeable_Min >= p_coin_rate AND p_Exchangeable_Min - p_setMin < p_coin_rate, 'Y', 'N');
+    SET p_code = 1;
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Check_Update(IN p_u_idx INT, IN p_beacon_uuid VARCHAR(50), IN p_Major VARCHAR(10), IN p_Minor VARCHAR(10),
+    IN p_check_ip VARCHAR(50), IN p_check_certkey VARCHAR(50), IN p_la VARCHAR(20), IN p_lo VARCHAR(20), IN p_gps_enable VARCHAR(1),
+    OUT p_shop_idx INT, OUT p_shop_name VARCHAR(50), OUT p_setMin INT, OUT p_TotalCheckMin INT, OUT p_UserMin INT, OUT p_nowDate DATETIME,
+    OUT p_Exchangeable_Min INT, OUT p_shop_coin_rate INT, OUT p_open_exchange_popup VARCHAR(50), OUT p_resultCode INT, OUT p_exchange_yn CHAR(1))
+BEGIN
+    CALL Sp_Check_Credit(p_u_idx, p_beacon_uuid, p_Major, p_Minor, p_check_certkey, FALSE, p_resultCode, p_shop_idx, p_shop_name, p_setMin,
+        p_TotalCheckMin, p_UserMin, p_nowDate, p_Exchangeable_Min, p_shop_coin_rate, p_open_exchange_popup, p_exchange_yn);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Check_Out(IN p_u_idx INT, IN p_beacon_uuid VARCHAR(50), IN p_Major VARCHAR(10), IN p_Minor VARCHAR(10),
+    IN p_check_ip VARCHAR(50), IN p_check_certkey VARCHAR(50), IN p_la VARCHAR(20), IN p_lo VARCHAR(20), IN p_gps_enable VARCHAR(1),
+    OUT p_shop_idx INT, OUT p_shop_name VARCHAR(50), OUT p_setMin INT, OUT p_TotalCheckMin INT, OUT p_UserMin INT, OUT p_nowDate DATETIME,
+    OUT p_Exchangeable_Min INT, OUT p_open_exchange_popup VARCHAR(50), OUT p_ReturnCode INT, OUT p_exchange_yn CHAR(1))
+BEGIN
+    DECLARE v_coin_rate INT;
+    CALL Sp_Check_Credit(p_u_idx, p_beacon_uuid, p_Major, p_Minor, p_check_certkey, TRUE, p_ReturnCode, p_shop_idx, p_shop_name, p_setMin,
+        p_TotalCheckMin, p_UserMin, p_nowDate, p_Exchangeable_Min, v_coin_rate, p_open_exchange_popup, p_exchange_yn);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_User_Config_Update(IN p_u_idx INT, IN p_isNotice CHAR(1), IN p_isPush CHAR(1), IN p_isAutoExchangeCoin CHAR(1),
+    IN p_isAutoCheckin CHAR(1), OUT p_ResultCode INT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1)) THEN
+        UPDATE Userinfo u SET u.isNotice = p_isNotice, u.isPush = p_isPush, u.isAutoExchangeCoin = p_isAutoExchangeCoin, u.isAutoCheckin = p_isAutoCheckin
+        WHERE u.u_idx = p_u_idx;
+        SET p_ResultCode = 1;
+    ELSE
+        SET p_ResultCode = -40000;
+    END IF;
+END //
+
+CREATE PROCEDURE Usp_Web_Set_CoinAutoExchange_Update(IN p_u_idx INT, IN p_coin_auto_exchange CHAR(1), OUT p_resultCode INT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1)) THEN
+        UPDATE Userinfo u SET u.isAutoExchangeCoin = p_coin_auto_exchange WHERE u.u_idx = p_u_idx;
+        SET p_resultCode = 1;
+    ELSE
+        SET p_resultCode = -40000;
+    END IF;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_AppVersionCheck(IN p_os_type VARCHAR(20))
+BEGIN
+    SELECT v.version, v.version_update_date, v.version_desription, v.os_type, v.version_status, v.version_display
+    FROM AppVersion v WHERE v.os_type = p_os_type ORDER BY v.version_update_date DESC LIMIT 1;
+END //
+
+-- ---------------------------------------------------------------- coins
+
+-- Shops whose minutes reach the coin rate, with the coins they would make.
+CREATE PROCEDURE usp_Web_Get_ExchangeableCoin_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM User_Shop us JOIN Shopinfo s ON s.shop_idx = us.shop_idx
+    WHERE us.u_idx = p_u_idx AND us.min >= s.coin_rate;
+    SELECT s.shop_idx, s.shop_name, s.shop_logo, us.min, s.coin_rate, us.min DIV s.coin_rate AS coin
+    FROM User_Shop us JOIN Shopinfo s ON s.shop_idx = us.shop_idx
+    WHERE us.u_idx = p_u_idx AND us.min >= s.coin_rate ORDER BY us.min DESC, s.shop_idx LIMIT v_offset, 10;
+END //
+
+-- Shops whose minutes don't yet reach the coin rate, with the minutes still needed.
+CREATE PROCEDURE usp_Web_Get_NonExchangeableCoin_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM User_Shop us JOIN Shopinfo s ON s.shop_idx = us.shop_idx
+    WHERE us.u_idx = p_u_idx AND us.min > 0 AND us.min < s.coin_rate;
+    SELECT s.shop_idx, s.shop_name, s.shop_logo, us.min, s.coin_rate, s.coin_rate - us.min AS need_min
+    FROM User_Shop us JOIN Shopinfo s ON s.shop_idx = us.shop_idx
+    WHERE us.u_idx = p_u_idx AND us.min > 0 AND us.min < s.coin_rate ORDER BY us.min DESC, s.shop_idx LIMIT v_offset, 10;
+END //
+
+-- The user's coins exchanged and spent at one shop.
+CREATE PROCEDURE usp_Web_Get_ExchangeableCoin_History(IN p_u_idx INT, IN p_shop_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM History_Coin h WHERE h.u_idx = p_u_idx AND h.shop_idx = p_shop_idx AND h.del_yn = 'N';
+    SELECT h.history_idx, h.history_type, h.min, h.coin, h.total_coin, h.regdate FROM History_Coin h
+    WHERE h.u_idx = p_u_idx AND h.shop_idx = p_shop_idx AND h.del_yn = 'N' ORDER BY h.history_idx DESC LIMIT v_offset, 10;
+END //
+
+-- The minutes the user's visits earned at one shop.
+CREATE PROCEDURE usp_Web_Get_NonExchangeableCoin_History(IN p_u_idx INT, IN p_shop_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM History_Min h WHERE h.u_idx = p_u_idx AND h.shop_idx = p_shop_idx AND h.del_yn = 'N';
+    SELECT h.history_idx, h.check_idx, h.setMin, h.regdate FROM History_Min h
+    WHERE h.u_idx = p_u_idx AND h.shop_idx = p_shop_idx AND h.del_yn = 'N' ORDER BY h.history_idx DESC LIMIT v_offset, 10;
+END //
+
+-- Minutes earned at a shop become coins at its rate, in whole coins.
+CREATE PROCEDURE Usp_Web_Set_Coin_Exchange(IN p_u_idx INT, IN p_shop_idx INT, IN p_setMin INT,
+    OUT p_resultCode INT, OUT p_exchangeCoin INT, OUT p_totalCoin INT)
+proc: BEGIN
+    DECLARE v_rate INT;
+    DECLARE v_min INT DEFAULT 0;
+    SET p_exchangeCoin = 0;
+    SET p_totalCoin = IFNULL((SELECT u.coin FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1)), 0);
+    SELECT s.coin_rate INTO v_rate FROM Shopinfo s WHERE s.shop_idx = p_shop_idx;
+    SELECT us.min INTO v_min FROM User_Shop us WHERE us.u_idx = p_u_idx AND us.shop_idx = p_shop_idx;
+    IF NOT EXISTS (SELECT 1 FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1)) THEN SET p_resultCode = -40000; LEAVE proc; END IF;
+    IF v_rate IS NULL THEN SET p_resultCode = -10000; LEAVE proc; END IF;
+    IF p_setMin <= 0 OR p_setMin MOD v_rate <> 0 THEN SET p_resultCode = -70003; LEAVE proc; END IF;
+    IF v_min < p_setMin THEN SET p_resultCode = -70000; LEAVE proc; END IF;
+
+    SET p_exchangeCoin = p_setMin DIV v_rate, p_totalCoin = p_totalCoin + p_exchangeCoin;
+    UPDATE User_Shop us SET us.min = us.min - p_setMin WHERE us.u_idx = p_u_idx AND us.shop_idx = p_shop_idx;
+    UPDATE Userinfo u SET u.min = u.min - p_setMin, u.coin = p_totalCoin WHERE u.u_idx = p_u_idx;
+    INSERT INTO History_Coin (u_idx, shop_idx, history_type, min, coin, total_coin) VALUES (p_u_idx, p_shop_idx, 'exchange', p_setMin, p_exchangeCoin, p_totalCoin);
+    SET p_resultCode = 1;
+END //
+
+-- Takes coins from the user: the user's balance after, or the refusal. Spends at p_shop_idx
+-- (history p_type), which may be NULL for a coupon or a donation.
+CREATE PROCEDURE Sp_Coin_Spend(IN p_u_idx INT, IN p_shop_idx INT, IN p_type VARCHAR(10), IN p_coin INT, OUT p_code INT, OUT p_totalCoin INT)
+proc: BEGIN
+    SET p_totalCoin = (SELECT u.coin FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1));
+    IF p_totalCoin IS NULL THEN SET p_code = -40000, p_totalCoin = 0; LEAVE proc; END IF;
+    IF p_coin <= 0 THEN SET p_code = -70003; LEAVE proc; END IF;
+    IF p_totalCoin < p_coin THEN SET p_code = -70002; LEAVE proc; END IF;
+    SET p_totalCoin = p_totalCoin - p_coin;
+    UPDATE Userinfo u SET u.coin = p_totalCoin WHERE u.u_idx = p_u_idx;
+    INSERT INTO History_Coin (u_idx, shop_idx, history_type, coin, total_coin) VALUES (p_u_idx, p_shop_idx, p_type, -p_coin, p_totalCoin);
+    SET p_code = 1;
+END //
+
+-- Spends coins at an open shop; p_found tells whether the shop was named rightly.
+CREATE PROCEDURE Sp_Coin_Use(IN p_u_idx INT, IN p_shop_idx INT, IN p_found BOOLEAN, IN p_refusal INT, IN p_setCoin INT,
+    OUT p_resultCode INT, OUT p_totalCoin INT, OUT p_shop_name VARCHAR(100), OUT p_shopIndex INT)
+BEGIN
+    DECLARE v_status CHAR(1);
+    SELECT s.shop_name, s.shop_status INTO p_shop_name, v_status FROM Shopinfo s WHERE s.shop_idx = p_shop_idx AND p_found;
+    SET p_shopIndex = IF(p_found, p_shop_idx, 0);
+    SET p_totalCoin = IFNULL((SELECT u.coin FROM Userinfo u WHERE u.u_idx = p_u_idx), 0);
+    IF v_status IS NULL THEN
+        SET p_resultCode = p_refusal;
+    ELSEIF v_status <> 'Y' THEN
+        SET p_resultCode = -70006;
+    ELSE
+        CALL Sp_Coin_Spend(p_u_idx, p_shop_idx, 'use', p_setCoin, p_resultCode, p_totalCoin);
+    END IF;
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Coin_Use_password(IN p_u_idx INT, IN p_shop_idx INT, IN p_shop_password VARCHAR(20), IN p_setCoin INT,
+    OUT p_resultCode INT, OUT p_totalCoin INT, OUT p_shop_name VARCHAR(100), OUT p_shopIndex INT)
+BEGIN
+    DECLARE v_found BOOLEAN DEFAULT EXISTS (SELECT 1 FROM Shopinfo s WHERE s.shop_idx = p_shop_idx AND s.shop_password = p_shop_password);
+    CALL Sp_Coin_Use(p_u_idx, p_shop_idx, v_found, -70005, p_setCoin, p_resultCode, p_totalCoin, p_shop_name, p_shopIndex);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Coin_Use_Beacon(IN p_u_idx INT, IN p_beacon_uuid VARCHAR(50), IN p_beacon_major VARCHAR(10), IN p_beacon_minor VARCHAR(10),
+    IN p_setCoin INT, OUT p_resultCode INT, OUT p_totalCoin INT, OUT p_shop_name VARCHAR(100), OUT p_shopIndex INT)
+BEGIN
+    DECLARE v_shop INT DEFAULT (SELECT b.shop_idx FROM Beacon b WHERE b.beacon_uuid = p_beacon_uuid AND b.major = p_beacon_major AND b.minor = p_beacon_minor);
+    CALL Sp_Coin_Use(p_u_idx, v_shop, v_shop IS NOT NULL, -60000, p_setCoin, p_resultCode, p_totalCoin, p_shop_name, p_shopIndex);
 END //
 
 DELIMITER ;

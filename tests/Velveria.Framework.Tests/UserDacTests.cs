@@ -6,37 +6,6 @@ using Xunit;
 
 namespace Velveria.Framework.Tests
 {
-    /// <summary>
-    /// Users for the Account tests, made through UserDac as the app makes them.
-    /// </summary>
-    public static class Accounts
-    {
-        private static readonly Random Numbers = new Random();
-
-        public static string NewPhone()
-        {
-            lock (Numbers) return "010" + Numbers.Next(10000000, 99999999);
-        }
-
-        public static int SignUp(string phone, string pwd = "pw1234")
-        {
-            int u_idx;
-            Assert.Equal(1, new UserDac().Usp_Web_Set_Userinfo_Insert(pwd, phone, "1990", "01", "02", "a@mail.example", "M", "서울특별시 중구", "device-" + phone, "app-" + phone, "ios", out u_idx));
-            return u_idx;
-        }
-
-        public static DataRow User(int u_idx)
-        {
-            return new UserDac().Usp_Web_Get_Userinfo_By_idx(u_idx).Rows[0];
-        }
-
-        public static int Login(string phone, string pwd, string new_phone = "")
-        {
-            int u_idx;
-            return new UserDac().Usp_Web_Set_Userinfo_Login(pwd, phone, new_phone, "device-x", "app-x", "android", out u_idx);
-        }
-    }
-
     public class UserDacTests
     {
         private const int Join = (int)EnumMgr.AuthType.join;
