@@ -131,6 +131,55 @@ CREATE TABLE History_Coin (
     regdate      DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
+-- Coupons sold for coins, each for use at one shop, valid for use_days after the exchange.
+CREATE TABLE Coupon_Master (
+    coupon_master_idx INT PRIMARY KEY,
+    shop_idx          INT NOT NULL,
+    coupon_name       VARCHAR(100) NOT NULL,
+    coupon_category   VARCHAR(20) NOT NULL,
+    coupon_coin       INT NOT NULL,
+    coupon_desc       VARCHAR(1000),
+    coupon_image      VARCHAR(200),
+    use_days          INT NOT NULL,
+    start_date        DATETIME NOT NULL,
+    end_date          DATETIME NOT NULL
+);
+
+-- A user's coupon; del_yn hides it from the user's coupons, history_del_yn from the coupon history.
+CREATE TABLE User_Coupon (
+    coupon_idx        INT AUTO_INCREMENT PRIMARY KEY,
+    u_idx             INT NOT NULL,
+    coupon_master_idx INT NOT NULL,
+    use_yn            CHAR(1) NOT NULL DEFAULT 'N',
+    use_date          DATETIME,
+    expire_date       DATETIME NOT NULL,
+    del_yn            CHAR(1) NOT NULL DEFAULT 'N',
+    history_del_yn    CHAR(1) NOT NULL DEFAULT 'N',
+    regdate           DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- d_status: Y open for gifts, N closed
+CREATE TABLE Donation (
+    d_idx      INT PRIMARY KEY,
+    d_title    VARCHAR(100) NOT NULL,
+    d_org      VARCHAR(100) NOT NULL,
+    d_desc     VARCHAR(1000),
+    d_image    VARCHAR(200),
+    goal_coin  INT NOT NULL,
+    d_status   CHAR(1) NOT NULL DEFAULT 'Y',
+    start_date DATETIME NOT NULL,
+    end_date   DATETIME NOT NULL
+);
+
+CREATE TABLE Donation_History (
+    history_idx INT AUTO_INCREMENT PRIMARY KEY,
+    d_idx       INT NOT NULL,
+    u_idx       INT NOT NULL,
+    coin        INT NOT NULL,
+    del_yn      CHAR(1) NOT NULL DEFAULT 'N',
+    regdate     DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
 CREATE VIEW View_Userinfo AS
 SELECT u.u_idx, u.email, u.regdate, u.phone, u.device_id, u.app_id, u.u_status, u.DeleteRequestDate, u.DeleteCompleteDate,
        u.addr, u.birth_Year, u.birth_Month, u.birth_Day, u.sex, u.os_type, u.min, u.coin,
@@ -165,6 +214,17 @@ INSERT INTO AppVersion (os_type, version, version_update_date, version_desriptio
 ('ios', '2.0.0', '2014-09-01', '첫 버전', 'old', '2.0'),
 ('ios', '2.1.0', '2014-10-15', '쿠폰 추가', 'current', '2.1'),
 ('android', '2.3.1', '2014-10-20', '기부 추가', 'current', '2.3.1');
+
+INSERT INTO Coupon_Master (coupon_master_idx, shop_idx, coupon_name, coupon_category, coupon_coin, coupon_desc, coupon_image, use_days, start_date, end_date) VALUES
+(1, 1, '아메리카노 1잔', 'cafe', 3, '따뜻한 아메리카노', '/coupon/1.png', 30, '2014-01-01', '2099-12-31'),
+(2, 2, '케이크 한 조각', 'dessert', 5, '오늘의 케이크', '/coupon/2.png', 30, '2014-01-01', '2099-12-31'),
+(3, 3, '브런치 세트 할인', 'food', 10, '브런치 세트 3천원 할인', '/coupon/3.png', 14, '2014-01-01', '2099-12-31'),
+(4, 1, '지난 이벤트 쿠폰', 'cafe', 1, '기간이 끝난 쿠폰', '/coupon/4.png', 30, '2014-01-01', '2014-12-31');
+
+INSERT INTO Donation (d_idx, d_title, d_org, d_desc, d_image, goal_coin, d_status, start_date, end_date) VALUES
+(1, '아이들에게 책을', '나눔도서관', '어린이 도서 기부', '/donation/1.png', 1000, 'Y', '2014-01-01', '2099-12-31'),
+(2, '겨울 연탄 나눔', '따뜻한 이웃', '연탄 기부', '/donation/2.png', 500, 'Y', '2014-01-01', '2099-12-31'),
+(3, '지난 모금', '나눔도서관', '끝난 모금', '/donation/3.png', 100, 'N', '2014-01-01', '2014-12-31');
 
 DELIMITER //
 
@@ -642,6 +702,229 @@ CREATE PROCEDURE Usp_Web_Set_Coin_Use_Beacon(IN p_u_idx INT, IN p_beacon_uuid VA
 BEGIN
     DECLARE v_shop INT DEFAULT (SELECT b.shop_idx FROM Beacon b WHERE b.beacon_uuid = p_beacon_uuid AND b.major = p_beacon_major AND b.minor = p_beacon_minor);
     CALL Sp_Coin_Use(p_u_idx, v_shop, v_shop IS NOT NULL, -60000, p_setCoin, p_resultCode, p_totalCoin, p_shop_name, p_shopIndex);
+END //
+
+-- ---------------------------------------------------------------- coupons
+
+-- Kilometres from a position sent as text to a shop; NULL when the position is empty.
+CREATE FUNCTION Fn_Distance(p_latitude VARCHAR(20), p_longitude VARCHAR(20), p_shop_lat DOUBLE, p_shop_lon DOUBLE) RETURNS DOUBLE DETERMINISTIC
+BEGIN
+    DECLARE v_lat DOUBLE;
+    DECLARE v_lon DOUBLE;
+    IF IFNULL(p_latitude, '') = '' OR IFNULL(p_longitude, '') = '' THEN RETURN NULL; END IF;
+    SET v_lat = CAST(p_latitude AS DOUBLE), v_lon = CAST(p_longitude AS DOUBLE);
+    RETURN ROUND(6371 * 2 * ASIN(SQRT(POW(SIN(RADIANS(p_shop_lat - v_lat) / 2), 2)
+        + COS(RADIANS(v_lat)) * COS(RADIANS(p_shop_lat)) * POW(SIN(RADIANS(p_shop_lon - v_lon) / 2), 2))), 3);
+END //
+
+-- Coupons on sale now; available Y keeps those the user's coins pay for; sort distance, coin or new.
+CREATE PROCEDURE Usp_Web_Get_Coupon_List(IN p_u_idx INT, IN p_latitude VARCHAR(20), IN p_longitude VARCHAR(20), IN p_coupon_category VARCHAR(20),
+    IN p_sort VARCHAR(10), IN p_available VARCHAR(1), IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    DECLARE v_coin INT DEFAULT IFNULL((SELECT u.coin FROM Userinfo u WHERE u.u_idx = p_u_idx), 0);
+    CREATE OR REPLACE TEMPORARY TABLE Tmp_Coupon AS
+    SELECT m.coupon_master_idx, m.coupon_name, m.coupon_category, m.coupon_coin, m.coupon_image, m.end_date, s.shop_idx, s.shop_name,
+           Fn_Distance(p_latitude, p_longitude, s.latitude, s.longitude) AS distance, IF(m.coupon_coin <= v_coin, 'Y', 'N') AS available
+    FROM Coupon_Master m JOIN Shopinfo s ON s.shop_idx = m.shop_idx
+    WHERE NOW() BETWEEN m.start_date AND m.end_date
+      AND (IFNULL(p_coupon_category, '') = '' OR m.coupon_category = p_coupon_category)
+      AND (IFNULL(p_available, '') <> 'Y' OR m.coupon_coin <= v_coin);
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM Tmp_Coupon;
+    SELECT t.* FROM Tmp_Coupon t
+    ORDER BY CASE p_sort WHEN 'distance' THEN t.distance WHEN 'coin' THEN t.coupon_coin ELSE 0 END,
+             CASE WHEN p_sort IN ('distance', 'coin') THEN 0 ELSE t.coupon_master_idx END DESC, t.coupon_master_idx
+    LIMIT v_offset, 10;
+    DROP TEMPORARY TABLE Tmp_Coupon;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_Coupon_Detail(IN p_coupon_master_idx INT)
+BEGIN
+    SELECT m.*, s.shop_name, s.addr, s.tel FROM Coupon_Master m JOIN Shopinfo s ON s.shop_idx = m.shop_idx
+    WHERE m.coupon_master_idx = p_coupon_master_idx;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_MyCoupon_Detail(IN p_coupon_idx INT)
+BEGIN
+    SELECT c.coupon_idx, c.u_idx, c.use_yn, c.use_date, c.expire_date, c.regdate, m.coupon_master_idx, m.coupon_name, m.coupon_category,
+           m.coupon_desc, m.coupon_image, s.shop_idx, s.shop_name
+    FROM User_Coupon c JOIN Coupon_Master m ON m.coupon_master_idx = c.coupon_master_idx JOIN Shopinfo s ON s.shop_idx = m.shop_idx
+    WHERE c.coupon_idx = p_coupon_idx;
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Coupon_Exchange(IN p_u_idx INT, IN p_coupon_master_idx INT, OUT p_resultCode INT, OUT p_coupon_idx INT)
+proc: BEGIN
+    DECLARE v_coin INT;
+    DECLARE v_shop INT;
+    DECLARE v_days INT;
+    DECLARE v_total INT;
+    SET p_coupon_idx = 0;
+    SELECT m.coupon_coin, m.shop_idx, m.use_days INTO v_coin, v_shop, v_days FROM Coupon_Master m
+    WHERE m.coupon_master_idx = p_coupon_master_idx AND NOW() BETWEEN m.start_date AND m.end_date;
+    IF v_coin IS NULL THEN SET p_resultCode = -10000; LEAVE proc; END IF;
+    CALL Sp_Coin_Spend(p_u_idx, v_shop, 'coupon', v_coin, p_resultCode, v_total);
+    IF p_resultCode = 1 THEN
+        INSERT INTO User_Coupon (u_idx, coupon_master_idx, expire_date) VALUES (p_u_idx, p_coupon_master_idx, NOW() + INTERVAL v_days DAY);
+        SET p_coupon_idx = LAST_INSERT_ID();
+    END IF;
+END //
+
+-- Uses the user's coupon at its own shop, once and before it expires; p_refusal is the code for a
+-- shop that was not named rightly, else 0. Returns the coupon's row.
+CREATE PROCEDURE Sp_Coupon_Use(IN p_u_idx INT, IN p_coupon_idx INT, IN p_shop_idx INT, IN p_refusal INT, OUT p_resultCode INT)
+BEGIN
+    IF p_refusal <> 0 THEN
+        SET p_resultCode = p_refusal;
+    ELSEIF NOT EXISTS (SELECT 1 FROM User_Coupon c JOIN Coupon_Master m ON m.coupon_master_idx = c.coupon_master_idx
+                       WHERE c.coupon_idx = p_coupon_idx AND c.u_idx = p_u_idx AND m.shop_idx = p_shop_idx
+                         AND c.use_yn = 'N' AND c.del_yn = 'N' AND c.expire_date > NOW()) THEN
+        SET p_resultCode = -70001;
+    ELSE
+        UPDATE User_Coupon c SET c.use_yn = 'Y', c.use_date = NOW() WHERE c.coupon_idx = p_coupon_idx;
+        SET p_resultCode = 1;
+    END IF;
+    CALL Usp_Web_Get_MyCoupon_Detail(p_coupon_idx);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Coupon_Use_Password(IN p_u_idx INT, IN p_coupon_idx INT, IN p_shop_idx INT, IN p_pwd VARCHAR(20), OUT p_resultCode INT)
+BEGIN
+    CALL Sp_Coupon_Use(p_u_idx, p_coupon_idx, p_shop_idx,
+        IF(EXISTS (SELECT 1 FROM Shopinfo s WHERE s.shop_idx = p_shop_idx AND s.shop_password = p_pwd), 0, -70005), p_resultCode);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_Coupon_Use_Beacon(IN p_u_idx INT, IN p_coupon_idx INT, IN p_shop_idx INT, IN p_beacon_uuid VARCHAR(50),
+    IN p_beacon_major VARCHAR(10), IN p_beacon_minor VARCHAR(10), OUT p_resultCode INT)
+BEGIN
+    DECLARE v_shop INT DEFAULT (SELECT b.shop_idx FROM Beacon b WHERE b.beacon_uuid = p_beacon_uuid AND b.major = p_beacon_major AND b.minor = p_beacon_minor);
+    CALL Sp_Coupon_Use(p_u_idx, p_coupon_idx, p_shop_idx, CASE WHEN v_shop IS NULL THEN -60000 WHEN v_shop <> p_shop_idx THEN -70001 ELSE 0 END, p_resultCode);
+END //
+
+-- The user's coupons, of one category or ('') all.
+CREATE PROCEDURE Usp_Web_Get_MyCoupon_List(IN p_u_idx INT, IN p_category VARCHAR(20), IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM User_Coupon c JOIN Coupon_Master m ON m.coupon_master_idx = c.coupon_master_idx
+    WHERE c.u_idx = p_u_idx AND c.del_yn = 'N' AND (IFNULL(p_category, '') = '' OR m.coupon_category = p_category);
+    SELECT c.coupon_idx, c.use_yn, c.use_date, c.expire_date, c.regdate, m.coupon_master_idx, m.coupon_name, m.coupon_category, m.coupon_image, s.shop_idx, s.shop_name
+    FROM User_Coupon c JOIN Coupon_Master m ON m.coupon_master_idx = c.coupon_master_idx JOIN Shopinfo s ON s.shop_idx = m.shop_idx
+    WHERE c.u_idx = p_u_idx AND c.del_yn = 'N' AND (IFNULL(p_category, '') = '' OR m.coupon_category = p_category)
+    ORDER BY c.use_yn, c.coupon_idx DESC LIMIT v_offset, 10;
+END //
+
+-- Clears the user's used and expired coupons from the list.
+CREATE PROCEDURE Usp_Web_Set_MyCoupon_Delete(IN p_u_idx INT, OUT p_resultCode INT)
+BEGIN
+    UPDATE User_Coupon c SET c.del_yn = 'Y' WHERE c.u_idx = p_u_idx AND (c.use_yn = 'Y' OR c.expire_date <= NOW());
+    SET p_resultCode = 1;
+END //
+
+-- ---------------------------------------------------------------- donations
+
+CREATE VIEW View_Donation AS
+SELECT d.*, IFNULL(SUM(h.coin), 0) AS total_coin, COUNT(DISTINCT h.u_idx) AS donor_count
+FROM Donation d LEFT JOIN Donation_History h ON h.d_idx = d.d_idx
+GROUP BY d.d_idx //
+
+CREATE PROCEDURE Usp_Web_Get_Donation_list(IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM Donation d;
+    SELECT v.* FROM View_Donation v ORDER BY v.d_status = 'Y' DESC, v.d_idx DESC LIMIT v_offset, 10;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_Donation_detail(IN p_d_idx INT)
+BEGIN
+    SELECT v.* FROM View_Donation v WHERE v.d_idx = p_d_idx;
+END //
+
+-- The user gives coins to an open donation; returns the donation's row.
+CREATE PROCEDURE Usp_Web_Set_Donation_Use(IN p_u_idx INT, IN p_d_idx INT, IN p_coin INT, OUT p_resultCode INT)
+BEGIN
+    DECLARE v_total INT;
+    IF NOT EXISTS (SELECT 1 FROM Donation d WHERE d.d_idx = p_d_idx AND d.d_status = 'Y' AND NOW() BETWEEN d.start_date AND d.end_date) THEN
+        SET p_resultCode = -90000;
+    ELSE
+        CALL Sp_Coin_Spend(p_u_idx, NULL, 'donation', p_coin, p_resultCode, v_total);
+        IF p_resultCode = 1 THEN
+            INSERT INTO Donation_History (d_idx, u_idx, coin) VALUES (p_d_idx, p_u_idx, p_coin);
+        END IF;
+    END IF;
+    CALL Usp_Web_Get_Donation_detail(p_d_idx);
+END //
+
+-- The gifts to one donation, the givers' phones masked.
+CREATE PROCEDURE Usp_Web_Get_Donation_History(IN p_d_idx INT, IN p_page INT, OUT p_totalPage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalPage FROM Donation_History h WHERE h.d_idx = p_d_idx;
+    SELECT h.history_idx, h.coin, h.regdate, CONCAT(LEFT(IFNULL(u.phone, ''), 3), '****', RIGHT(IFNULL(u.phone, ''), 4)) AS phone
+    FROM Donation_History h LEFT JOIN Userinfo u ON u.u_idx = h.u_idx
+    WHERE h.d_idx = p_d_idx ORDER BY h.history_idx DESC LIMIT v_offset, 10;
+END //
+
+-- ---------------------------------------------------------------- history
+
+CREATE PROCEDURE Usp_Web_Get_History_min_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM History_Min h WHERE h.u_idx = p_u_idx AND h.del_yn = 'N';
+    SELECT h.history_idx, h.shop_idx, s.shop_name, h.setMin, h.regdate FROM History_Min h JOIN Shopinfo s ON s.shop_idx = h.shop_idx
+    WHERE h.u_idx = p_u_idx AND h.del_yn = 'N' ORDER BY h.history_idx DESC LIMIT v_offset, 10;
+END //
+
+-- The user's gifts; SumCoin counts every coin the user has given.
+CREATE PROCEDURE Usp_Web_Get_History_Donation_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT, OUT p_SumCoin INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(SUM(h.del_yn = 'N') / 10), IFNULL(SUM(h.coin), 0) INTO p_totalpage, p_SumCoin FROM Donation_History h WHERE h.u_idx = p_u_idx;
+    SET p_totalpage = IFNULL(p_totalpage, 0);
+    SELECT h.history_idx, h.d_idx, d.d_title, h.coin, h.regdate FROM Donation_History h JOIN Donation d ON d.d_idx = h.d_idx
+    WHERE h.u_idx = p_u_idx AND h.del_yn = 'N' ORDER BY h.history_idx DESC LIMIT v_offset, 10;
+END //
+
+-- The user's coupons as history, their ids being the coupons' ids.
+CREATE PROCEDURE Usp_Web_Get_History_Coupon_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM User_Coupon c WHERE c.u_idx = p_u_idx AND c.history_del_yn = 'N';
+    SELECT c.coupon_idx AS history_idx, m.coupon_name, s.shop_name, m.coupon_coin, c.use_yn, c.use_date, c.regdate
+    FROM User_Coupon c JOIN Coupon_Master m ON m.coupon_master_idx = c.coupon_master_idx JOIN Shopinfo s ON s.shop_idx = m.shop_idx
+    WHERE c.u_idx = p_u_idx AND c.history_del_yn = 'N' ORDER BY c.coupon_idx DESC LIMIT v_offset, 10;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_History_Coin_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM History_Coin h WHERE h.u_idx = p_u_idx AND h.del_yn = 'N';
+    SELECT h.history_idx, h.history_type, h.shop_idx, s.shop_name, h.min, h.coin, h.total_coin, h.regdate
+    FROM History_Coin h LEFT JOIN Shopinfo s ON s.shop_idx = h.shop_idx
+    WHERE h.u_idx = p_u_idx AND h.del_yn = 'N' ORDER BY h.history_idx DESC LIMIT v_offset, 10;
+END //
+
+-- The deletes hide the user's rows named in p_history_idx, a comma-separated list of ids;
+-- -10000 when none of them is the user's.
+CREATE PROCEDURE Usp_Web_Set_History_Coin_Delete(IN p_u_idx INT, IN p_history_idx VARCHAR(4000), OUT p_resultCode INT)
+BEGIN
+    UPDATE History_Coin h SET h.del_yn = 'Y' WHERE h.u_idx = p_u_idx AND FIND_IN_SET(h.history_idx, REPLACE(p_history_idx, ' ', ''));
+    SET p_resultCode = IF(ROW_COUNT() > 0, 1, -10000);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_History_Min_Delete(IN p_u_idx INT, IN p_history_idx VARCHAR(4000), OUT p_resultCode INT)
+BEGIN
+    UPDATE History_Min h SET h.del_yn = 'Y' WHERE h.u_idx = p_u_idx AND FIND_IN_SET(h.history_idx, REPLACE(p_history_idx, ' ', ''));
+    SET p_resultCode = IF(ROW_COUNT() > 0, 1, -10000);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_History_Donation_Delete(IN p_u_idx INT, IN p_history_idx VARCHAR(4000), OUT p_resultCode INT)
+BEGIN
+    UPDATE Donation_History h SET h.del_yn = 'Y' WHERE h.u_idx = p_u_idx AND FIND_IN_SET(h.history_idx, REPLACE(p_history_idx, ' ', ''));
+    SET p_resultCode = IF(ROW_COUNT() > 0, 1, -10000);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_History_Coupon_Delete(IN p_u_idx INT, IN p_history_idx VARCHAR(4000), OUT p_resultCode INT)
+BEGIN
+    UPDATE User_Coupon c SET c.history_del_yn = 'Y' WHERE c.u_idx = p_u_idx AND FIND_IN_SET(c.coupon_idx, REPLACE(p_history_idx, ' ', ''));
+    SET p_resultCode = IF(ROW_COUNT() > 0, 1, -10000);
 END //
 
 DELIMITER ;
