@@ -180,6 +180,48 @@ CREATE TABLE Donation_History (
     regdate     DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
+CREATE TABLE Shop_Bookmark (
+    u_idx    INT NOT NULL,
+    shop_idx INT NOT NULL,
+    regdate  DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    PRIMARY KEY (u_idx, shop_idx)
+);
+
+CREATE TABLE Shop_Review (
+    review_idx      INT AUTO_INCREMENT PRIMARY KEY,
+    shop_idx        INT NOT NULL,
+    u_idx           INT NOT NULL,
+    review_contents VARCHAR(2000) NOT NULL,
+    grade           INT NOT NULL,
+    review_image    VARCHAR(200),
+    del_yn          CHAR(1) NOT NULL DEFAULT 'N',
+    regdate         DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE Shop_Review_Report (
+    review_idx      INT NOT NULL,
+    u_idx           INT NOT NULL,
+    reason_category VARCHAR(20),
+    reason_contents VARCHAR(1000),
+    regdate         DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    PRIMARY KEY (review_idx, u_idx)
+);
+
+CREATE TABLE Board (
+    board_idx        INT AUTO_INCREMENT PRIMARY KEY,
+    board_master_idx INT NOT NULL,
+    title            VARCHAR(200) NOT NULL,
+    contents         TEXT NOT NULL,
+    regdate          DATETIME NOT NULL
+);
+
+CREATE TABLE FAQ (
+    faq_idx      INT AUTO_INCREMENT PRIMARY KEY,
+    faq_category VARCHAR(20) NOT NULL,
+    question     VARCHAR(500) NOT NULL,
+    answer       TEXT NOT NULL
+);
+
 CREATE VIEW View_Userinfo AS
 SELECT u.u_idx, u.email, u.regdate, u.phone, u.device_id, u.app_id, u.u_status, u.DeleteRequestDate, u.DeleteCompleteDate,
        u.addr, u.birth_Year, u.birth_Month, u.birth_Day, u.sex, u.os_type, u.min, u.coin,
@@ -225,6 +267,26 @@ INSERT INTO Donation (d_idx, d_title, d_org, d_desc, d_image, goal_coin, d_statu
 (1, '아이들에게 책을', '나눔도서관', '어린이 도서 기부', '/donation/1.png', 1000, 'Y', '2014-01-01', '2099-12-31'),
 (2, '겨울 연탄 나눔', '따뜻한 이웃', '연탄 기부', '/donation/2.png', 500, 'Y', '2014-01-01', '2099-12-31'),
 (3, '지난 모금', '나눔도서관', '끝난 모금', '/donation/3.png', 100, 'N', '2014-01-01', '2014-12-31');
+
+INSERT INTO Board (board_master_idx, title, contents, regdate) VALUES
+(1, '서비스 오픈 안내', '서비스를 시작합니다.', '2014-09-01'),
+(1, '가맹점 추가 안내', '종로에 가맹점이 생겼습니다.', '2014-09-05'),
+(1, '쿠폰 기능 안내', '코인으로 쿠폰을 살 수 있습니다.', '2014-09-30'),
+(1, '기부 기능 안내', '코인을 기부할 수 있습니다.', '2014-10-01'),
+(1, '점검 안내 1', '서버 점검이 있습니다.', '2014-10-02'),
+(1, '점검 안내 2', '서버 점검이 있습니다.', '2014-10-03'),
+(1, '점검 안내 3', '서버 점검이 있습니다.', '2014-10-04'),
+(1, '점검 안내 4', '서버 점검이 있습니다.', '2014-10-05'),
+(1, '점검 안내 5', '서버 점검이 있습니다.', '2014-10-06'),
+(1, '점검 안내 6', '서버 점검이 있습니다.', '2014-10-07'),
+(1, '연말 이벤트', '연말에 코인을 두 배로 드립니다.', '2014-12-01'),
+(2, '이벤트 당첨자 발표', '당첨을 축하합니다.', '2014-10-10');
+
+INSERT INTO FAQ (faq_category, question, answer) VALUES
+('coin', '코인은 어떻게 모으나요?', '가맹점에 체크인하면 분이 쌓이고, 분을 코인으로 바꿉니다.'),
+('coin', '코인은 어디에 쓰나요?', '가맹점, 쿠폰, 기부에 씁니다.'),
+('account', '비밀번호를 잊었어요.', '휴대폰 인증으로 임시 비밀번호를 받으세요.'),
+('account', '휴대폰 번호가 바뀌었어요.', '로그인할 때 새 번호를 입력하세요.');
 
 DELIMITER //
 
@@ -925,6 +987,182 @@ CREATE PROCEDURE Usp_Web_Set_History_Coupon_Delete(IN p_u_idx INT, IN p_history_
 BEGIN
     UPDATE User_Coupon c SET c.history_del_yn = 'Y' WHERE c.u_idx = p_u_idx AND FIND_IN_SET(c.coupon_idx, REPLACE(p_history_idx, ' ', ''));
     SET p_resultCode = IF(ROW_COUNT() > 0, 1, -10000);
+END //
+
+-- ---------------------------------------------------------------- shops, bookmarks, reviews
+
+-- Shops with the distance from the user's position, whether the user bookmarked them, and their
+-- reviews' count and average grade.
+CREATE PROCEDURE Sp_Shop_Rows(IN p_latitude VARCHAR(20), IN p_longitude VARCHAR(20), IN p_u_idx INT)
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE Tmp_Shop AS
+    SELECT s.shop_idx, s.shop_name, s.shop_category, s.shop_type, s.shop_logo, s.addr, s.tel, s.latitude, s.longitude, s.coin_rate,
+           s.shop_status, s.shop_desc, Fn_Distance(p_latitude, p_longitude, s.latitude, s.longitude) AS distance,
+           IF(b.u_idx IS NULL, 'N', 'Y') AS bookmark_yn, b.regdate AS bookmark_date,
+           (SELECT COUNT(*) FROM Shop_Review r WHERE r.shop_idx = s.shop_idx AND r.del_yn = 'N') AS review_cnt,
+           (SELECT IFNULL(ROUND(AVG(r.grade)), 0) FROM Shop_Review r WHERE r.shop_idx = s.shop_idx AND r.del_yn = 'N') AS grade_avg
+    FROM Shopinfo s LEFT JOIN Shop_Bookmark b ON b.shop_idx = s.shop_idx AND b.u_idx = p_u_idx;
+END //
+
+-- sort: distance (from the search position when one is given, else the user's), name, or newest.
+CREATE PROCEDURE Usp_Web_Get_Shopinfo_list(IN p_latitude VARCHAR(20), IN p_longitude VARCHAR(20), IN p_search_latitude VARCHAR(20),
+    IN p_search_longitude VARCHAR(20), IN p_u_idx INT, IN p_page INT, IN p_shop_category VARCHAR(20), IN p_searchText VARCHAR(100),
+    IN p_sort VARCHAR(10), IN p_shop_type VARCHAR(20), OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    DECLARE v_search BOOLEAN DEFAULT IFNULL(p_search_latitude, '') <> '' AND IFNULL(p_search_longitude, '') <> '';
+    CALL Sp_Shop_Rows(p_latitude, p_longitude, p_u_idx);
+    DELETE FROM Tmp_Shop WHERE (IFNULL(p_shop_category, '') <> '' AND shop_category <> p_shop_category)
+        OR (IFNULL(p_shop_type, '') <> '' AND shop_type <> p_shop_type)
+        OR (IFNULL(p_searchText, '') <> '' AND shop_name NOT LIKE CONCAT('%', p_searchText, '%') AND addr NOT LIKE CONCAT('%', p_searchText, '%'));
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM Tmp_Shop;
+    SELECT t.* FROM Tmp_Shop t
+    ORDER BY CASE WHEN p_sort = 'distance' THEN
+                 IF(v_search, Fn_Distance(p_search_latitude, p_search_longitude, t.latitude, t.longitude), t.distance) END,
+             CASE WHEN p_sort = 'name' THEN t.shop_name END,
+             CASE WHEN p_sort NOT IN ('distance', 'name') THEN t.shop_idx END DESC, t.shop_idx
+    LIMIT v_offset, 10;
+    DROP TEMPORARY TABLE Tmp_Shop;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_Shopinfo_View(IN p_u_idx INT, IN p_latitude VARCHAR(20), IN p_longitude VARCHAR(20), IN p_shop_idx INT)
+BEGIN
+    CALL Sp_Shop_Rows(p_latitude, p_longitude, p_u_idx);
+    SELECT t.*, IFNULL((SELECT us.min FROM User_Shop us WHERE us.u_idx = p_u_idx AND us.shop_idx = t.shop_idx), 0) AS user_min
+    FROM Tmp_Shop t WHERE t.shop_idx = p_shop_idx;
+    DROP TEMPORARY TABLE Tmp_Shop;
+END //
+
+-- The shop, then its coupons on sale, then its three newest reviews.
+CREATE PROCEDURE Usp_Web_Get_Shopinfo_Detail(IN p_u_idx INT, IN p_User_latitude VARCHAR(20), IN p_User_longitude VARCHAR(20), IN p_shop_idx INT)
+BEGIN
+    CALL Usp_Web_Get_Shopinfo_View(p_u_idx, p_User_latitude, p_User_longitude, p_shop_idx);
+    SELECT m.coupon_master_idx, m.coupon_name, m.coupon_category, m.coupon_coin, m.coupon_image, m.end_date
+    FROM Coupon_Master m WHERE m.shop_idx = p_shop_idx AND NOW() BETWEEN m.start_date AND m.end_date ORDER BY m.coupon_coin;
+    SELECT r.review_idx, r.u_idx, r.review_contents, r.grade, r.review_image, r.regdate
+    FROM Shop_Review r WHERE r.shop_idx = p_shop_idx AND r.del_yn = 'N' ORDER BY r.review_idx DESC LIMIT 3;
+END //
+
+CREATE PROCEDURE Usp_Web_Get_ShopInfo_SameCategory_List(IN p_User_latitude VARCHAR(20), IN p_User_longitude VARCHAR(20), IN p_u_idx INT,
+    IN p_shop_category VARCHAR(20))
+BEGIN
+    CALL Sp_Shop_Rows(p_User_latitude, p_User_longitude, p_u_idx);
+    SELECT t.* FROM Tmp_Shop t WHERE t.shop_category = p_shop_category AND t.shop_status = 'Y' ORDER BY t.distance, t.shop_idx LIMIT 10;
+    DROP TEMPORARY TABLE Tmp_Shop;
+END //
+
+-- The user's bookmarked shops; sort distance, name, or newest bookmark.
+CREATE PROCEDURE Usp_Web_Get_ShopBookmark_List(IN p_latitude VARCHAR(20), IN p_longitude VARCHAR(20), IN p_u_idx INT, IN p_page INT,
+    IN p_searchText VARCHAR(100), IN p_sort VARCHAR(10), OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    CALL Sp_Shop_Rows(p_latitude, p_longitude, p_u_idx);
+    DELETE FROM Tmp_Shop WHERE bookmark_yn = 'N'
+        OR (IFNULL(p_searchText, '') <> '' AND shop_name NOT LIKE CONCAT('%', p_searchText, '%') AND addr NOT LIKE CONCAT('%', p_searchText, '%'));
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM Tmp_Shop;
+    SELECT t.* FROM Tmp_Shop t
+    ORDER BY CASE WHEN p_sort = 'distance' THEN t.distance END, CASE WHEN p_sort = 'name' THEN t.shop_name END,
+             CASE WHEN p_sort NOT IN ('distance', 'name') THEN t.bookmark_date END DESC, t.shop_idx
+    LIMIT v_offset, 10;
+    DROP TEMPORARY TABLE Tmp_Shop;
+END //
+
+CREATE PROCEDURE Usp_Web_Set_ShopBookmark_Insert(IN p_u_idx INT, IN p_shop_idx INT, OUT p_resultCode INT)
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM Userinfo u WHERE u.u_idx = p_u_idx AND u.u_status IN (0, 1)) THEN
+        SET p_resultCode = -40000;
+    ELSEIF NOT EXISTS (SELECT 1 FROM Shopinfo s WHERE s.shop_idx = p_shop_idx) THEN
+        SET p_resultCode = -10000;
+    ELSE
+        INSERT IGNORE INTO Shop_Bookmark (u_idx, shop_idx) VALUES (p_u_idx, p_shop_idx);
+        SET p_resultCode = 1;
+    END IF;
+END //
+
+-- Removes the bookmarks of the shops in p_shop_idx, a comma-separated list of ids.
+CREATE PROCEDURE Usp_Web_Set_ShopBookmark_Delete(IN p_u_idx INT, IN p_shop_idx VARCHAR(4000), OUT p_resultCode INT)
+BEGIN
+    DELETE FROM Shop_Bookmark WHERE u_idx = p_u_idx AND FIND_IN_SET(shop_idx, REPLACE(p_shop_idx, ' ', ''));
+    SET p_resultCode = IF(ROW_COUNT() > 0, 1, -10000);
+END //
+
+CREATE PROCEDURE Usp_Web_Get_ShopReview_List(IN p_shop_idx INT, IN p_page INT, OUT p_TotalPage INT, OUT p_Avg INT, OUT p_tcnt INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT COUNT(*), CEIL(COUNT(*) / 10), IFNULL(ROUND(AVG(r.grade)), 0) INTO p_tcnt, p_TotalPage, p_Avg
+    FROM Shop_Review r WHERE r.shop_idx = p_shop_idx AND r.del_yn = 'N';
+    SELECT r.review_idx, r.u_idx, CONCAT(LEFT(IFNULL(u.phone, ''), 3), '****', RIGHT(IFNULL(u.phone, ''), 4)) AS phone,
+           r.review_contents, r.grade, r.review_image, r.regdate,
+           (SELECT COUNT(*) FROM Shop_Review_Report p WHERE p.review_idx = r.review_idx) AS report_cnt
+    FROM Shop_Review r LEFT JOIN Userinfo u ON u.u_idx = r.u_idx
+    WHERE r.shop_idx = p_shop_idx AND r.del_yn = 'N' ORDER BY r.review_idx DESC LIMIT v_offset, 10;
+END //
+
+-- A user may review a shop once visited, and once only.
+CREATE FUNCTION Fn_Review_Code(p_u_idx INT, p_shop_idx INT) RETURNS INT READS SQL DATA
+BEGIN
+    RETURN IF(EXISTS (SELECT 1 FROM Shop_Check c WHERE c.u_idx = p_u_idx AND c.shop_idx = p_shop_idx)
+              AND NOT EXISTS (SELECT 1 FROM Shop_Review r WHERE r.u_idx = p_u_idx AND r.shop_idx = p_shop_idx AND r.del_yn = 'N'), 1, -40009);
+END //
+
+CREATE PROCEDURE Usp_Web_Get_ShopReview_Check(IN p_u_idx INT, IN p_shop_idx INT, OUT p_resultCode INT)
+BEGIN
+    SET p_resultCode = Fn_Review_Code(p_u_idx, p_shop_idx);
+END //
+
+CREATE PROCEDURE Usp_Web_Set_ShopReview_Insert(IN p_shop_idx INT, IN p_u_idx INT, IN p_review_contents VARCHAR(2000), IN p_grade INT,
+    IN p_review_image VARCHAR(200), OUT p_resultCode INT)
+BEGIN
+    SET p_resultCode = Fn_Review_Code(p_u_idx, p_shop_idx);
+    IF p_resultCode = 1 AND (p_grade NOT BETWEEN 1 AND 5 OR IFNULL(p_review_contents, '') = '') THEN SET p_resultCode = -10000; END IF;
+    IF p_resultCode = 1 THEN
+        INSERT INTO Shop_Review (shop_idx, u_idx, review_contents, grade, review_image) VALUES (p_shop_idx, p_u_idx, p_review_contents, p_grade, p_review_image);
+    END IF;
+END //
+
+-- One report a user for a review (-10001 for a second one); ReportCnt is the review's reports.
+CREATE PROCEDURE Usp_Web_Set_ShopReviewReport_Insert(IN p_review_idx INT, IN p_u_idx INT, IN p_reason_category VARCHAR(20),
+    IN p_reason_contents VARCHAR(1000), OUT p_resultCode INT, OUT p_ReportCnt INT)
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM Shop_Review r WHERE r.review_idx = p_review_idx AND r.del_yn = 'N') THEN
+        SET p_resultCode = -10000;
+    ELSEIF EXISTS (SELECT 1 FROM Shop_Review_Report p WHERE p.review_idx = p_review_idx AND p.u_idx = p_u_idx) THEN
+        SET p_resultCode = -10001;
+    ELSE
+        INSERT INTO Shop_Review_Report (review_idx, u_idx, reason_category, reason_contents) VALUES (p_review_idx, p_u_idx, p_reason_category, p_reason_contents);
+        SET p_resultCode = 1;
+    END IF;
+    SELECT COUNT(*) INTO p_ReportCnt FROM Shop_Review_Report p WHERE p.review_idx = p_review_idx;
+END //
+
+CREATE PROCEDURE Usp_Web_Set_ShopReview_Delete(IN p_shop_idx INT, IN p_u_idx INT, IN p_review_idx INT, OUT p_resultCode INT)
+BEGIN
+    UPDATE Shop_Review r SET r.del_yn = 'Y' WHERE r.review_idx = p_review_idx AND r.shop_idx = p_shop_idx AND r.u_idx = p_u_idx AND r.del_yn = 'N';
+    SET p_resultCode = IF(ROW_COUNT() > 0, 1, -90001);
+END //
+
+-- ---------------------------------------------------------------- boards
+
+CREATE PROCEDURE usp_Web_Get_Board_List(IN p_board_master_idx INT, IN p_page INT, IN p_searchText VARCHAR(100), OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM Board b
+    WHERE b.board_master_idx = p_board_master_idx AND (IFNULL(p_searchText, '') = '' OR b.title LIKE CONCAT('%', p_searchText, '%') OR b.contents LIKE CONCAT('%', p_searchText, '%'));
+    SELECT b.board_idx, b.board_master_idx, b.title, b.contents, b.regdate FROM Board b
+    WHERE b.board_master_idx = p_board_master_idx AND (IFNULL(p_searchText, '') = '' OR b.title LIKE CONCAT('%', p_searchText, '%') OR b.contents LIKE CONCAT('%', p_searchText, '%'))
+    ORDER BY b.regdate DESC, b.board_idx DESC LIMIT v_offset, 10;
+END //
+
+CREATE PROCEDURE usp_Web_Get_FAQ_List(IN p_faq_category VARCHAR(20), IN p_page INT, IN p_searchText VARCHAR(100), OUT p_totalpage INT)
+BEGIN
+    DECLARE v_offset INT DEFAULT (GREATEST(p_page, 1) - 1) * 10;
+    SELECT CEIL(COUNT(*) / 10) INTO p_totalpage FROM FAQ f
+    WHERE (IFNULL(p_faq_category, '') = '' OR f.faq_category = p_faq_category)
+      AND (IFNULL(p_searchText, '') = '' OR f.question LIKE CONCAT('%', p_searchText, '%') OR f.answer LIKE CONCAT('%', p_searchText, '%'));
+    SELECT f.faq_idx, f.faq_category, f.question, f.answer FROM FAQ f
+    WHERE (IFNULL(p_faq_category, '') = '' OR f.faq_category = p_faq_category)
+      AND (IFNULL(p_searchText, '') = '' OR f.question LIKE CONCAT('%', p_searchText, '%') OR f.answer LIKE CONCAT('%', p_searchText, '%'))
+    ORDER BY f.faq_idx LIMIT v_offset, 10;
 END //
 
 DELIMITER ;
