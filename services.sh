@@ -16,7 +16,7 @@ install_packages() {
 }
 
 start_mariadb() {
-  if ! mariadb-admin ping --silent 2>/dev/null; then
+  if ! mariadb-admin ping --silent >/dev/null 2>&1; then
     service mariadb start >/dev/null
     STARTED_MARIADB=1
   fi
