@@ -387,9 +387,7 @@ sealed class TdsSession
             case DecimalN:
             case NumericN:
                 decimal scaled = Math.Round(Convert.ToDecimal(value), typeInfo[3]);
-                int[] bits = decimal.GetBits(scaled);
-                decimal magnitude = Math.Abs(scaled) * (decimal)Math.Pow(10, typeInfo[3] - ((bits[3] >> 16) & 0xFF));
-                int[] whole = decimal.GetBits(decimal.Truncate(magnitude));
+                int[] whole = decimal.GetBits(decimal.Truncate(Math.Abs(scaled) * (decimal)Math.Pow(10, typeInfo[3])));
                 reply.Byte(17).Byte((byte)(scaled < 0 ? 0 : 1)).Int(whole[0]).Int(whole[1]).Int(whole[2]).Int(0);
                 return;
         }
