@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Velveria.Framework.Database;
 using Velveria.Framework.DataValue.App;
 using Velveria.Framework.DataValue.Coin;
@@ -28,6 +29,14 @@ namespace Velveria.Framework.Tests
             phone = phone ?? NewPhone();
             Assert.Equal(1, new UserDac().Usp_Web_Set_Userinfo_Insert(pwd, phone, "1990", "01", "02", "a@mail.example", "M", "서울특별시 중구", "device-" + phone, "app-" + phone, "ios", out u_idx));
             return u_idx;
+        }
+
+        /// <summary>
+        /// One column of a table's rows, comma-separated.
+        /// </summary>
+        public static string Column(DataTable table, string name)
+        {
+            return string.Join(",", table.Rows.Cast<DataRow>().Select(row => row[name]));
         }
 
         public static DataRow User(int u_idx)

@@ -11,11 +11,6 @@ namespace Velveria.Framework.Tests
 {
     public class CouponTests
     {
-        private static string Column(DataTable table, string name)
-        {
-            return string.Join(",", table.Rows.Cast<DataRow>().Select(row => row[name]));
-        }
-
         [Fact]
         public void ListsCouponsOnSale()
         {
@@ -23,15 +18,15 @@ namespace Velveria.Framework.Tests
             CouponDac coupons = new CouponDac();
             int u_idx = Accounts.WithCoins(4), totalpage;
 
-            Assert.Equal("1,2,3", Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "", 1, out totalpage), "coupon_master_idx"));
+            Assert.Equal("1,2,3", Accounts.Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "", 1, out totalpage), "coupon_master_idx"));
             Assert.Equal(1, totalpage);
-            Assert.Equal("3,2,1", Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "new", "", 1, out totalpage), "coupon_master_idx"));
+            Assert.Equal("3,2,1", Accounts.Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "new", "", 1, out totalpage), "coupon_master_idx"));
             DataTable near = coupons.Usp_Web_Get_Coupon_List(u_idx, "37.5704", "126.9830", "", "distance", "", 1, out totalpage);
-            Assert.Equal("2,1,3", Column(near, "coupon_master_idx"));
+            Assert.Equal("2,1,3", Accounts.Column(near, "coupon_master_idx"));
             Assert.Equal(0.0, near.Rows[0]["distance"]);
-            Assert.Equal("Y,N,N", Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "", 1, out totalpage), "available"));
-            Assert.Equal("1", Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "Y", 1, out totalpage), "coupon_master_idx"));
-            Assert.Equal("2", Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "dessert", "coin", "", 1, out totalpage), "coupon_master_idx"));
+            Assert.Equal("Y,N,N", Accounts.Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "", 1, out totalpage), "available"));
+            Assert.Equal("1", Accounts.Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "Y", 1, out totalpage), "coupon_master_idx"));
+            Assert.Equal("2", Accounts.Column(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "dessert", "coin", "", 1, out totalpage), "coupon_master_idx"));
             Assert.Empty(coupons.Usp_Web_Get_Coupon_List(u_idx, "", "", "", "coin", "", 2, out totalpage).Rows);
 
             DataRow detail = coupons.Usp_Web_Get_Coupon_Detail(3).Rows[0];
@@ -48,7 +43,7 @@ namespace Velveria.Framework.Tests
             Assert.Equal(1, coupons.Usp_Web_Set_Coupon_Exchange(u_idx, 1, out first));
             Assert.Equal(1, coupons.Usp_Web_Set_Coupon_Exchange(u_idx, 1, out second));
             Assert.Equal(1, Accounts.User(u_idx)["coin"]);
-            Assert.Equal(second + "," + first, Column(coupons.Usp_Web_Get_MyCoupon_List(u_idx, "", 1, out totalpage), "coupon_idx"));
+            Assert.Equal(second + "," + first, Accounts.Column(coupons.Usp_Web_Get_MyCoupon_List(u_idx, "", 1, out totalpage), "coupon_idx"));
             Assert.Empty(coupons.Usp_Web_Get_MyCoupon_List(u_idx, "food", 1, out totalpage).Rows);
             DataRow mine = coupons.Usp_Web_Get_MyCoupon_Detail(first).Rows[0];
             Assert.Equal("N|아메리카노 1잔", mine["use_yn"] + "|" + mine["coupon_name"]);
@@ -73,7 +68,7 @@ namespace Velveria.Framework.Tests
             coupons.Usp_Web_Set_Coupon_Use_Password(u_idx, used, 1, "1111", out resultCode);
 
             Assert.Equal(1, coupons.Usp_Web_Set_MyCoupon_Delete(u_idx));
-            Assert.Equal(kept.ToString(), Column(coupons.Usp_Web_Get_MyCoupon_List(u_idx, "", 1, out totalpage), "coupon_idx"));
+            Assert.Equal(kept.ToString(), Accounts.Column(coupons.Usp_Web_Get_MyCoupon_List(u_idx, "", 1, out totalpage), "coupon_idx"));
         }
 
         [Fact]
@@ -117,7 +112,7 @@ namespace Velveria.Framework.Tests
             int totalpage;
             DataTable list = donations.Usp_Web_Get_Donation_list(1, out totalpage);
             Assert.Equal(1, totalpage);
-            Assert.Equal("2,1,3", string.Join(",", list.Rows.Cast<DataRow>().Select(row => row["d_idx"])));
+            Assert.Equal("2,1,3", Accounts.Column(list, "d_idx"));
             DataRow detail = donations.Usp_Web_Get_Donation_detail(2).Rows[0];
             Assert.Equal("겨울 연탄 나눔|따뜻한 이웃|500", detail["d_title"] + "|" + detail["d_org"] + "|" + detail["goal_coin"]);
         }
@@ -155,11 +150,6 @@ namespace Velveria.Framework.Tests
 
     public class HistoryTests
     {
-        private static string Ids(DataTable table)
-        {
-            return string.Join(",", table.Rows.Cast<DataRow>().Select(row => row["history_idx"]));
-        }
-
         [Fact]
         public void HistoriesShowWhatTheUserDidAndHideWhatIsDeleted()
         {
@@ -176,7 +166,7 @@ namespace Velveria.Framework.Tests
             DataTable coins = history.Usp_Web_Get_History_Coin_List(u_idx, 1, out totalpage);
             Assert.Equal("donation|-1|3,donation|-2|4,coupon|-3|6,exchange|9|9", string.Join(",", coins.Rows.Cast<DataRow>().Select(row => row["history_type"] + "|" + row["coin"] + "|" + row["total_coin"])));
             DataTable coupons = history.Usp_Web_Get_History_Coupon_List(u_idx, 1, out totalpage);
-            Assert.Equal(coupon_idx.ToString(), Ids(coupons));
+            Assert.Equal(coupon_idx.ToString(), Accounts.Column(coupons, "history_idx"));
             DataTable gifts = history.Usp_Web_Get_History_Donation_List(u_idx, 1, out totalpage, out sumCoin);
             Assert.Equal("겨울 연탄 나눔|1", gifts.Rows[0]["d_title"] + "|" + totalpage);
             Assert.Equal(3, sumCoin);
@@ -184,10 +174,10 @@ namespace Velveria.Framework.Tests
             Assert.Equal(1, history.Usp_Web_Set_History_Min_Delete(u_idx, minutes.Rows[0]["history_idx"].ToString()));
             Assert.Equal(1, history.Usp_Web_Set_History_Coin_Delete(u_idx, coins.Rows[0]["history_idx"] + ", " + coins.Rows[2]["history_idx"]));
             Assert.Equal(1, history.Usp_Web_Set_History_Coupon_Delete(u_idx, coupon_idx.ToString()));
-            Assert.Equal(1, history.Usp_Web_Set_History_Donation_Delete(u_idx, Ids(gifts)));
+            Assert.Equal(1, history.Usp_Web_Set_History_Donation_Delete(u_idx, Accounts.Column(gifts, "history_idx")));
 
-            Assert.Equal(minutes.Rows[1]["history_idx"].ToString(), Ids(history.Usp_Web_Get_History_min_List(u_idx, 1, out totalpage)));
-            Assert.Equal(coins.Rows[1]["history_idx"] + "," + coins.Rows[3]["history_idx"], Ids(history.Usp_Web_Get_History_Coin_List(u_idx, 1, out totalpage)));
+            Assert.Equal(minutes.Rows[1]["history_idx"].ToString(), Accounts.Column(history.Usp_Web_Get_History_min_List(u_idx, 1, out totalpage), "history_idx"));
+            Assert.Equal(coins.Rows[1]["history_idx"] + "," + coins.Rows[3]["history_idx"], Accounts.Column(history.Usp_Web_Get_History_Coin_List(u_idx, 1, out totalpage), "history_idx"));
             Assert.Empty(history.Usp_Web_Get_History_Coupon_List(u_idx, 1, out totalpage).Rows);
             Assert.Equal(1, new CouponDac().Usp_Web_Get_MyCoupon_List(u_idx, "", 1, out totalpage).Rows.Count);
             Assert.Empty(history.Usp_Web_Get_History_Donation_List(u_idx, 1, out totalpage, out sumCoin).Rows);
@@ -200,10 +190,10 @@ namespace Velveria.Framework.Tests
             WebContext.Begin();
             HistoryDac history = new HistoryDac();
             int owner = Accounts.WithCoins(1), other = Accounts.SignUp(), totalpage;
-            string ids = Ids(history.Usp_Web_Get_History_Coin_List(owner, 1, out totalpage));
+            string ids = Accounts.Column(history.Usp_Web_Get_History_Coin_List(owner, 1, out totalpage), "history_idx");
             Assert.Equal((int)EnumMgr.ErrorCode.param, history.Usp_Web_Set_History_Coin_Delete(other, ids));
             Assert.Equal((int)EnumMgr.ErrorCode.param, history.Usp_Web_Set_History_Min_Delete(owner, "0"));
-            Assert.Equal(ids, Ids(history.Usp_Web_Get_History_Coin_List(owner, 1, out totalpage)));
+            Assert.Equal(ids, Accounts.Column(history.Usp_Web_Get_History_Coin_List(owner, 1, out totalpage), "history_idx"));
         }
     }
 }

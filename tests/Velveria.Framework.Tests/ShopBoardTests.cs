@@ -1,5 +1,4 @@
 using System.Data;
-using System.Linq;
 using Velveria.Framework.DataValue.Board;
 using Velveria.Framework.DataValue.Shop;
 using Velveria.Framework.Manager;
@@ -9,17 +8,12 @@ namespace Velveria.Framework.Tests
 {
     public class ShopTests
     {
-        public static string Column(DataTable table, string name)
-        {
-            return string.Join(",", table.Rows.Cast<DataRow>().Select(row => row[name]));
-        }
-
         private static string Shops(int u_idx, string lat, string lon, string searchLat, string searchLon, string category, string text, string sort, string type)
         {
             int totalpage;
             DataTable shops = new ShopDac().Usp_Web_Get_Shopinfo_list(lat, lon, searchLat, searchLon, u_idx, 1, category, text, sort, type, out totalpage);
             Assert.Equal(shops.Rows.Count > 0 ? 1 : 0, totalpage);
-            return Column(shops, "shop_idx");
+            return Accounts.Column(shops, "shop_idx");
         }
 
         [Fact]
@@ -56,14 +50,14 @@ namespace Velveria.Framework.Tests
             Assert.Equal(3, detail.Tables.Count);
             DataRow shop = detail.Tables[0].Rows[0];
             Assert.Equal("카페 벨베리아 명동|Y|4|0", string.Join("|", shop["shop_name"], shop["bookmark_yn"], shop["user_min"], shop["distance"]));
-            Assert.Equal("1", Column(detail.Tables[1], "coupon_master_idx"));
+            Assert.Equal("1", Accounts.Column(detail.Tables[1], "coupon_master_idx"));
             Assert.Equal("조용해요", detail.Tables[2].Rows[0]["review_contents"]);
             Assert.True((double)shops.Usp_Web_Get_Shopinfo_Detail(u_idx, "", null, 1).Tables[0].Rows[0]["distance"] > 10000);
 
             DataRow view = shops.Usp_Web_Get_Shopinfo_View(u_idx, "37.5636", "126.9826", 1).Rows[0];
             Assert.Equal("1|Y", view["shop_idx"] + "|" + view["bookmark_yn"]);
             Assert.Equal(reviews + 1, view["review_cnt"]);
-            Assert.Equal("2,1", Column(shops.Usp_Web_Get_ShopInfo_SameCategory_List("37.5704", "126.9830", u_idx, "cafe"), "shop_idx"));
+            Assert.Equal("2,1", Accounts.Column(shops.Usp_Web_Get_ShopInfo_SameCategory_List("37.5704", "126.9830", u_idx, "cafe"), "shop_idx"));
         }
 
         [Fact]
@@ -75,9 +69,9 @@ namespace Velveria.Framework.Tests
             Assert.Equal(1, shops.Usp_Web_Set_ShopBookmark_Insert(u_idx, 1));
             Assert.Equal(1, shops.Usp_Web_Set_ShopBookmark_Insert(u_idx, 3));
             Assert.Equal(1, shops.Usp_Web_Set_ShopBookmark_Insert(u_idx, 3));
-            Assert.Equal("1,3", Column(shops.Usp_Web_Get_ShopBookmark_List("", "", u_idx, 1, "distance", "", out totalpage), "shop_idx"));
-            Assert.Equal("3,1", Column(shops.Usp_Web_Get_ShopBookmark_List("37.5006", "127.0364", u_idx, 1, "distance", "", out totalpage), "shop_idx"));
-            Assert.Equal("3", Column(shops.Usp_Web_Get_ShopBookmark_List("", "", u_idx, 1, "", "브런치", out totalpage), "shop_idx"));
+            Assert.Equal("1,3", Accounts.Column(shops.Usp_Web_Get_ShopBookmark_List("", "", u_idx, 1, "distance", "", out totalpage), "shop_idx"));
+            Assert.Equal("3,1", Accounts.Column(shops.Usp_Web_Get_ShopBookmark_List("37.5006", "127.0364", u_idx, 1, "distance", "", out totalpage), "shop_idx"));
+            Assert.Equal("3", Accounts.Column(shops.Usp_Web_Get_ShopBookmark_List("", "", u_idx, 1, "", "브런치", out totalpage), "shop_idx"));
             Assert.Equal(1, totalpage);
 
             Assert.Equal(1, shops.Usp_Web_Set_ShopBookmark_Delete(u_idx, "1, 3"));
@@ -100,7 +94,7 @@ namespace Velveria.Framework.Tests
             Assert.Equal(1, shops.Usp_Web_Set_ShopReview_Insert(3, other, "최고", 5, ""));
             DataTable reviews = shops.Usp_Web_Get_ShopReview_List(3, 1, out totalPage, out avg, out tcnt);
             Assert.Equal("1|5|2", totalPage + "|" + avg + "|" + tcnt);
-            Assert.Equal("최고,맛있어요", Column(reviews, "review_contents"));
+            Assert.Equal("최고,맛있어요", Accounts.Column(reviews, "review_contents"));
             int review_idx = (int)reviews.Rows[1]["review_idx"];
 
             Assert.Equal(1, shops.Usp_Web_Set_ShopReviewReport_Insert(review_idx, reporter, "spam", "광고", out reportCnt));
@@ -151,10 +145,10 @@ namespace Velveria.Framework.Tests
             int totalpage;
             DataTable first = boards.usp_Web_Get_Board_List(1, 1, "", out totalpage);
             Assert.Equal("10|2|연말 이벤트", first.Rows.Count + "|" + totalpage + "|" + first.Rows[0]["title"]);
-            Assert.Equal("서비스 오픈 안내", ShopTests.Column(boards.usp_Web_Get_Board_List(1, 2, "", out totalpage), "title"));
+            Assert.Equal("서비스 오픈 안내", Accounts.Column(boards.usp_Web_Get_Board_List(1, 2, "", out totalpage), "title"));
             Assert.Equal(6, boards.usp_Web_Get_Board_List(1, 1, "점검", out totalpage).Rows.Count);
             Assert.Equal(1, totalpage);
-            Assert.Equal("이벤트 당첨자 발표", ShopTests.Column(boards.usp_Web_Get_Board_List(2, 1, null, out totalpage), "title"));
+            Assert.Equal("이벤트 당첨자 발표", Accounts.Column(boards.usp_Web_Get_Board_List(2, 1, null, out totalpage), "title"));
         }
 
         [Fact]
@@ -163,9 +157,9 @@ namespace Velveria.Framework.Tests
             WebContext.Begin();
             BoardDac boards = new BoardDac();
             int totalpage;
-            Assert.Equal("1,2,3,4", ShopTests.Column(boards.usp_Web_Get_FAQ_List("", 1, "", out totalpage), "faq_idx"));
-            Assert.Equal("1,2", ShopTests.Column(boards.usp_Web_Get_FAQ_List("coin", 1, "", out totalpage), "faq_idx"));
-            Assert.Equal("3", ShopTests.Column(boards.usp_Web_Get_FAQ_List("account", 1, "비밀번호", out totalpage), "faq_idx"));
+            Assert.Equal("1,2,3,4", Accounts.Column(boards.usp_Web_Get_FAQ_List("", 1, "", out totalpage), "faq_idx"));
+            Assert.Equal("1,2", Accounts.Column(boards.usp_Web_Get_FAQ_List("coin", 1, "", out totalpage), "faq_idx"));
+            Assert.Equal("3", Accounts.Column(boards.usp_Web_Get_FAQ_List("account", 1, "비밀번호", out totalpage), "faq_idx"));
             Assert.Empty(boards.usp_Web_Get_FAQ_List("coin", 1, "비밀번호", out totalpage).Rows);
             Assert.Equal(0, totalpage);
         }
