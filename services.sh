@@ -1,8 +1,9 @@
 # Sourced by test.sh and example/run.sh: installs the Debian packages the library needs here, starts
 # MariaDB with the databases of db/, and starts the SQL Server stand-in (stubs/SqlServer) on
-# 127.0.0.1:$STANDIN_PORT. stop_services stops what start_services started.
+# 127.0.0.1:14330, where the test App.config and example/Web.config point. stop_services stops
+# what was started.
 
-STANDIN_PORT=${STANDIN_PORT:-14330}
+STANDIN_PORT=14330
 STANDIN_MARIADB="Server=127.0.0.1;Port=3306;User ID=standin;Password=standin"
 STARTED_MARIADB=
 STANDIN_PID=
