@@ -28,6 +28,11 @@ public class Host : MarshalByRefObject
 
         public Request(string page, string query, TextWriter output) : base(page, query, output) { }
 
+        public override string GetServerVariable(string name)
+        {
+            return name == "HTTPS" ? (IsSecure() ? "on" : "off") : base.GetServerVariable(name);
+        }
+
         public override void SendStatus(int statusCode, string statusDescription)
         {
             Console.WriteLine(statusCode + " " + statusDescription);
