@@ -24,15 +24,15 @@ namespace Velveria.Framework.Manager
 
             bool isSSL = false;
 
-            remoteAddr = HttpContext.Current.Request.Url.ToString();
+            remoteAddr = HttpContext.Current.Request.Url.Host;
 
             if (HttpContext.Current.Request.Url.Port == 443) isSSL = true;
 
             if (isSSL) protocol = "https://";
 
-            // Checks run in order and the first match wins, so a URL containing both "dev-" and
-            // "beta-" counts as dev. The match is anywhere in the full URL, including the path and
-            // query.
+            // Checks run in order and the first match wins, so a host containing both "dev-" and
+            // "beta-" counts as dev. Only the host name is matched, not the path or query.
+            isLocal = isDev = isAlpha = isBeta = isLive = false;
             if (remoteAddr.ToLower().IndexOf("local-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 isLocal = true;
@@ -55,7 +55,7 @@ namespace Velveria.Framework.Manager
             }
             else
             {
-                // Any URL without one of the prefixes is treated as live and gets no prefix.
+                // Any host without one of the prefixes is treated as live and gets no prefix.
                 isLive = true;
                 env = string.Empty;
             }
@@ -166,7 +166,7 @@ namespace Velveria.Framework.Manager
 
         /// <summary>
         /// Static and shared by all requests, so the flags reflect whichever request last ran
-        /// Start; more than one flag can end up true.
+        /// Start; Start clears them first, so only one is true.
         /// </summary>
         private static string remoteAddr = string.Empty;
         public static bool isLocal = false;

@@ -19,6 +19,7 @@ namespace Velveria.Framework.Tests
         [InlineData("http://alpha-web.sample-portal.example/", "http://alpha-", "alpha")]
         [InlineData("http://beta-web.sample-portal.example/", "http://beta-", "beta")]
         [InlineData("https://web.sample-portal.co.kr/", "https://", "live")]
+        [InlineData("http://web.sample-portal.example/dev-page.aspx?env=local-", "http://", "live")]
         public void StartSetsTheEnvironmentAndDomains(string url, string prefix, string environment)
         {
             ResetFlags();
