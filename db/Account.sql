@@ -559,7 +559,7 @@ CREATE PROCEDURE Usp_Web_Set_Check_Insert(IN p_u_idx INT, IN p_beacon_uuid VARCH
     OUT p_shop_idx INT, OUT p_nowDate DATETIME, OUT p_check_certkey VARCHAR(50), OUT p_shop_name VARCHAR(50), OUT p_ReturnCode INT)
 proc: BEGIN
     DECLARE v_status CHAR(1);
-    SET p_shop_idx = 0, p_nowDate = NOW(), p_check_certkey = NULL, p_shop_name = NULL;
+    SET p_shop_idx = NULL, p_nowDate = NOW(), p_check_certkey = NULL, p_shop_name = NULL;
     SELECT s.shop_idx, s.shop_name, s.shop_status INTO p_shop_idx, p_shop_name, v_status
     FROM Beacon b JOIN Shopinfo s ON s.shop_idx = b.shop_idx
     WHERE b.beacon_uuid = p_beacon_uuid AND b.major = p_Major AND b.minor = p_Minor;

@@ -57,47 +57,63 @@ namespace Velveria.Framework.Database
         }
 
         /// <summary>
-        /// The connection is opened and closed inside each call, so it must be closed on entry; if
-        /// execution throws, Close is skipped and the next Open on this instance fails.
+        /// The connection is opened and closed inside each call, so it must be closed on entry; it
+        /// is closed again even when execution throws.
         /// </summary>
         public int RunProcedure(string storedProcName, IDataParameter[] parameters)
         {
             sqlConnection.Open();
-            SqlCommand cmd = BuildQueryCommand(storedProcName, parameters);
+            try
+            {
+                SqlCommand cmd = BuildQueryCommand(storedProcName, parameters);
 
-            // For a stored procedure this counts rows touched by its statements, or -1 when the
-            // procedure turns row counting off.
-            int rowsAffected = cmd.ExecuteNonQuery();
-            sqlConnection.Close();
+                // For a stored procedure this counts rows touched by its statements, or -1 when the
+                // procedure turns row counting off.
+                int rowsAffected = cmd.ExecuteNonQuery();
 
-            return rowsAffected;
+                return rowsAffected;
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
         }
 
 
         public int RunProcedure(string storedProcName, IDataParameter[] parameters, out int intReturnVal)
         {
             sqlConnection.Open();
-            SqlCommand cmd = BuildReturnValueCommand(storedProcName, parameters);
-            int rowsAffected = cmd.ExecuteNonQuery();
-            // The return value is available only after execution; the cast throws if the procedure
-            // left it as DBNull.
-            intReturnVal = (int)cmd.Parameters["ReturnValue"].Value;
-            sqlConnection.Close();
+            try
+            {
+                SqlCommand cmd = BuildReturnValueCommand(storedProcName, parameters);
+                int rowsAffected = cmd.ExecuteNonQuery();
+                // The return value is available only after execution; the cast throws if the procedure
+                // left it as DBNull.
+                intReturnVal = (int)cmd.Parameters["ReturnValue"].Value;
 
-            return rowsAffected;
+                return rowsAffected;
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
         }
 
         public void RunProcedure(string storedProcName, IDataParameter[] parameters, out DataTable dt)
         {
             DataSet rtnDs = new DataSet();
             sqlConnection.Open();
-            
-            SqlDataAdapter sqlDa = new SqlDataAdapter();
-            sqlDa.SelectCommand = BuildQueryCommand(storedProcName, parameters);
+            try
+            {
+                SqlDataAdapter sqlDa = new SqlDataAdapter();
+                sqlDa.SelectCommand = BuildQueryCommand(storedProcName, parameters);
 
-            sqlDa.Fill(rtnDs, "Tbl");
-
-            sqlConnection.Close();
+                sqlDa.Fill(rtnDs, "Tbl");
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
             // dt stays null only when Fill produced no table; a result set with zero rows still
             // yields an empty table.
             dt = null;
@@ -114,16 +130,20 @@ namespace Velveria.Framework.Database
         {
             DataSet rtnDs = new DataSet();
             sqlConnection.Open();
+            try
+            {
+                SqlDataAdapter sqlDa = new SqlDataAdapter();
+                sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
 
-            SqlDataAdapter sqlDa = new SqlDataAdapter();
-            sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
-
-            sqlDa.Fill(rtnDs, "Tbl");
-            // Read after Fill completes, because the return value is set only once all result sets
-            // are consumed.
-            intReturnVal = (int)sqlDa.SelectCommand.Parameters["ReturnValue"].Value;
-                        
-            sqlConnection.Close();
+                sqlDa.Fill(rtnDs, "Tbl");
+                // Read after Fill completes, because the return value is set only once all result sets
+                // are consumed.
+                intReturnVal = (int)sqlDa.SelectCommand.Parameters["ReturnValue"].Value;
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
 
             dt = null;
             if (rtnDs != null)
@@ -139,13 +159,17 @@ namespace Velveria.Framework.Database
         {
             DataSet rtnDs = new DataSet();
             sqlConnection.Open();
+            try
+            {
+                SqlDataAdapter sqlDa = new SqlDataAdapter();
+                sqlDa.SelectCommand = BuildQueryCommand(storedProcName, parameters);
 
-            SqlDataAdapter sqlDa = new SqlDataAdapter();
-            sqlDa.SelectCommand = BuildQueryCommand(storedProcName, parameters);
-
-            sqlDa.Fill(rtnDs, "Tbl");
-
-            sqlConnection.Close();
+                sqlDa.Fill(rtnDs, "Tbl");
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
             // dtRow is the first row of the first result set, or null when there is none; any
             // further rows are ignored.
             dtRow = null;
@@ -165,14 +189,18 @@ namespace Velveria.Framework.Database
         {
             DataSet rtnDs = new DataSet();
             sqlConnection.Open();
+            try
+            {
+                SqlDataAdapter sqlDa = new SqlDataAdapter();
+                sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
 
-            SqlDataAdapter sqlDa = new SqlDataAdapter();
-            sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
-
-            sqlDa.Fill(rtnDs, "Tbl");
-            intReturnVal = (int)sqlDa.SelectCommand.Parameters["ReturnValue"].Value;
-
-            sqlConnection.Close();
+                sqlDa.Fill(rtnDs, "Tbl");
+                intReturnVal = (int)sqlDa.SelectCommand.Parameters["ReturnValue"].Value;
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
 
             dtRow = null;
             if (rtnDs != null)
@@ -196,48 +224,60 @@ namespace Velveria.Framework.Database
         {
             objArrOutput = new object[parametersOutput.Length];
             sqlConnection.Open();
-            SqlCommand cmd = BuildQueryCommand(storedProcName, parametersInput);
-
-            foreach (SqlParameter parameter in parametersOutput)
+            try
             {
-                cmd.Parameters.Add(parameter);
+                SqlCommand cmd = BuildQueryCommand(storedProcName, parametersInput);
+
+                foreach (SqlParameter parameter in parametersOutput)
+                {
+                    cmd.Parameters.Add(parameter);
+                }
+
+                int rowsAffected = cmd.ExecuteNonQuery();
+                int i=0;
+
+                foreach (SqlParameter parameter in parametersOutput)
+                {
+                    // Looked up by name, so each output parameter must have a distinct ParameterName.
+                    objArrOutput[i] = cmd.Parameters[parameter.ParameterName].Value;
+                    i++;
+                }
+                return rowsAffected;
             }
-
-            int rowsAffected = cmd.ExecuteNonQuery();
-            int i=0;
-
-            foreach (SqlParameter parameter in parametersOutput)
+            finally
             {
-                // Looked up by name, so each output parameter must have a distinct ParameterName.
-                objArrOutput[i] = cmd.Parameters[parameter.ParameterName].Value;
-                i++;
+                sqlConnection.Close();
             }
-            sqlConnection.Close();
-            return rowsAffected;
         }
 
         public int RunProcedure(string storedProcName, IDataParameter[] parametersInput, IDataParameter[] parametersOutput, out object[] objArrOutput, out int intReturnVal)
         {
             objArrOutput = new object[parametersOutput.Length];
             sqlConnection.Open();
-            SqlCommand cmd = BuildReturnValueCommand(storedProcName, parametersInput);
-
-            foreach (SqlParameter parameter in parametersOutput)
+            try
             {
-                cmd.Parameters.Add(parameter);
+                SqlCommand cmd = BuildReturnValueCommand(storedProcName, parametersInput);
+
+                foreach (SqlParameter parameter in parametersOutput)
+                {
+                    cmd.Parameters.Add(parameter);
+                }
+
+                int rowsAffected = cmd.ExecuteNonQuery();
+                intReturnVal = (int)cmd.Parameters["ReturnValue"].Value;
+                int i = 0;
+
+                foreach (SqlParameter parameter in parametersOutput)
+                {
+                    objArrOutput[i] = cmd.Parameters[parameter.ParameterName].Value;
+                    i++;
+                }
+                return rowsAffected;
             }
-
-            int rowsAffected = cmd.ExecuteNonQuery();
-            intReturnVal = (int)cmd.Parameters["ReturnValue"].Value;
-            int i = 0;
-
-            foreach (SqlParameter parameter in parametersOutput)
+            finally
             {
-                objArrOutput[i] = cmd.Parameters[parameter.ParameterName].Value;
-                i++;
+                sqlConnection.Close();
             }
-            sqlConnection.Close();
-            return rowsAffected;
         }
 
         /// <summary>
@@ -250,31 +290,40 @@ namespace Velveria.Framework.Database
         {
             DataSet rtnDs = new DataSet();
             sqlConnection.Open();
+            try
+            {
+                SqlDataAdapter sqlDa = new SqlDataAdapter();
+                // Fill names the result tables "Tbl", "Tbl1", "Tbl2" and so on, one per result set.
+                sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
 
-            SqlDataAdapter sqlDa = new SqlDataAdapter();
-            // Fill names the result tables "Tbl", "Tbl1", "Tbl2" and so on, one per result set.
-            sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
+                sqlDa.Fill(rtnDs, "Tbl");
 
-            sqlDa.Fill(rtnDs, "Tbl");
-
-            ds = rtnDs;
-            sqlConnection.Close();
+                ds = rtnDs;
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
         }
 
         public void RunProcedure(string storedProcName, IDataParameter[] parameters, out DataSet ds, out int intReturnVal)
         {
             DataSet rtnDs = new DataSet();
             sqlConnection.Open();
+            try
+            {
+                SqlDataAdapter sqlDa = new SqlDataAdapter();
+                sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
 
-            SqlDataAdapter sqlDa = new SqlDataAdapter();
-            sqlDa.SelectCommand = BuildReturnValueCommand(storedProcName, parameters);
+                sqlDa.Fill(rtnDs, "Tbl");
+                ds = rtnDs;
 
-            sqlDa.Fill(rtnDs, "Tbl");
-            ds = rtnDs;
-
-            intReturnVal = (int)sqlDa.SelectCommand.Parameters["ReturnValue"].Value;
-
-            sqlConnection.Close();
+                intReturnVal = (int)sqlDa.SelectCommand.Parameters["ReturnValue"].Value;
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
         }
     }
 

@@ -109,6 +109,7 @@ namespace Velveria.Framework.Tests
             string nowDate, key, shop_name, exchange_yn, popup, error;
 
             Assert.Equal((int)EnumMgr.ErrorCode.NoBeacon, app.Usp_Web_Set_Check_Insert(u_idx, Uuid, "7", "7", "", "", "", "N", out shop_idx, out nowDate, out key, out shop_name));
+            Assert.Equal(0, shop_idx);
             Assert.Equal((int)EnumMgr.ErrorCode.ShopStatusError, app.Usp_Web_Set_Check_Insert(u_idx, Uuid, "9", "9", "", "", "", "N", out shop_idx, out nowDate, out key, out shop_name));
             Assert.Equal((int)EnumMgr.ErrorCode.nonUser, app.Usp_Web_Set_Check_Insert(0, Uuid, "1", "1", "", "", "", "N", out shop_idx, out nowDate, out key, out shop_name));
             key = Accounts.CheckIn(u_idx, "1", "1");

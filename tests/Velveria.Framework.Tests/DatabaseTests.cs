@@ -158,12 +158,19 @@ namespace Velveria.Framework.Tests
         }
 
         [Fact]
-        public void AFailedCallLeavesTheConnectionOpen()
+        public void AFailedCallClosesTheConnection()
         {
             WebContext.Begin();
             DacMgr db = new DacMgr(EnumMgr.DB.TimeLog);
+            DataTable table;
+            DataSet set;
+            object[] outputs;
             Assert.Throws<SqlException>(() => db.RunProcedure("No_Such_Procedure", null));
-            Assert.Throws<InvalidOperationException>(() => db.RunProcedure("Usp_Web_Get_Log_list", ByUrl("/none")));
+            Assert.Throws<SqlException>(() => db.RunProcedure("No_Such_Procedure", null, out table));
+            Assert.Throws<SqlException>(() => db.RunProcedure("No_Such_Procedure", null, new SqlParameter[0], out outputs));
+            Assert.Throws<SqlException>(() => db.RunProcedure("No_Such_Procedure", null, out set));
+            db.RunProcedure("Usp_Web_Get_Log_list", ByUrl("/none"), out table);
+            Assert.Empty(table.Rows);
             Assert.Throws<NullReferenceException>(() => new DbManager().RunProcedure("Usp_Web_Get_Log_list", null));
         }
     }

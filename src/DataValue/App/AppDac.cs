@@ -66,10 +66,8 @@ namespace Velveria.Framework.DataValue.App
                     object objShop_idx = objAgent.Parameters["@shop_idx"].Value;
                     int resultCode = Convert.ToInt32(objAgent.Parameters["@ReturnCode"].Value);
 
-                    // The null test does not catch DBNull, which the provider gives for a NULL
-                    // output. In that case Convert.ToInt32 throws and the whole call fails as
-                    // -80000.
-                    shop_idx = objShop_idx == null ? 0 : Convert.ToInt32(objShop_idx);
+                    // The provider gives DBNull for a NULL output, which means no shop: 0.
+                    shop_idx = objShop_idx == null || objShop_idx == DBNull.Value ? 0 : Convert.ToInt32(objShop_idx);
                     // ToString uses the server's current culture, so the date text format depends
                     // on the host settings. A NULL value becomes an empty string.
                     nowDate = objAgent.Parameters["@nowDate"].Value.ToString();
