@@ -125,6 +125,8 @@ namespace Velveria.Framework.Util
                         new System.Web.UI.WebControls.ListItem(dt.Rows[i][0].ToString(), dt.Rows[i][1].ToString())
                     );
                 }
+                ddlobject.SelectedIndex = -1;
+                ddlobject.Items.FindByValue(selectedValue).Selected = true;
             }
         }
 
@@ -179,7 +181,7 @@ namespace Velveria.Framework.Util
                 {
                     hddlobject.Items.Add
                    (
-                       new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][ValueColumnNum].ToString().Trim(), ds.Tables[0].Rows[i][TextColumnNum].ToString().Trim())
+                       new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][TextColumnNum].ToString().Trim(), ds.Tables[0].Rows[i][ValueColumnNum].ToString().Trim())
                    );
                 }
             }
@@ -232,7 +234,7 @@ namespace Velveria.Framework.Util
                 {
                     hddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][ValueColumnNum].ToString().Trim(), dt.Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][TextColumnNum].ToString().Trim(), dt.Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
                 hddlobject.SelectedIndex = -1;
@@ -280,7 +282,7 @@ namespace Velveria.Framework.Util
                 {
                     hddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][ValueColumnNum].ToString().Trim(), dt.Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][TextColumnNum].ToString().Trim(), dt.Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
             }
@@ -331,7 +333,7 @@ namespace Velveria.Framework.Util
 
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
-                    ddlobject.Items.Add(new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][ValueColumnNum].ToString().Trim(), ds.Tables[0].Rows[i][TextColumnNum].ToString().Trim()));
+                    ddlobject.Items.Add(new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][TextColumnNum].ToString().Trim(), ds.Tables[0].Rows[i][ValueColumnNum].ToString().Trim()));
                 }
                 ddlobject.SelectedIndex = -1;
                 ddlobject.Items.FindByValue(selectedValue).Selected = true;
@@ -381,7 +383,7 @@ namespace Velveria.Framework.Util
                 {
                     ddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][ValueColumnNum].ToString().Trim(), ds.Tables[0].Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(ds.Tables[0].Rows[i][TextColumnNum].ToString().Trim(), ds.Tables[0].Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
             }
@@ -458,7 +460,7 @@ namespace Velveria.Framework.Util
                 {
                     ddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][ValueColumnNum].ToString().Trim(), dt.Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][TextColumnNum].ToString().Trim(), dt.Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
                 ddlobject.SelectedIndex = -1;
@@ -529,7 +531,7 @@ namespace Velveria.Framework.Util
                 {
                     ddlobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][ValueColumnNum].ToString().Trim(), dt.Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][TextColumnNum].ToString().Trim(), dt.Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
             }
@@ -584,7 +586,7 @@ namespace Velveria.Framework.Util
                 {
                     rdblobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][ValueColumnNum].ToString().Trim(), dt.Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][TextColumnNum].ToString().Trim(), dt.Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
                 rdblobject.SelectedIndex = -1;
@@ -633,7 +635,7 @@ namespace Velveria.Framework.Util
                 {
                     rdblobject.Items.Add
                     (
-                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][ValueColumnNum].ToString().Trim(), dt.Rows[i][TextColumnNum].ToString().Trim())
+                        new System.Web.UI.WebControls.ListItem(dt.Rows[i][TextColumnNum].ToString().Trim(), dt.Rows[i][ValueColumnNum].ToString().Trim())
                     );
                 }
             }

@@ -48,7 +48,7 @@ namespace Velveria.Framework.Tests
             ObjectLib.Makeddl(Set(), list);
             Assert.Equal(3, list.Items.Count);
             ObjectLib.Makeddl(Table(), list, "Busan");
-            Assert.Equal("1= Seoul ,2=Busan,3=Daegu", Items(list.Items));
+            Assert.Equal("1= Seoul ,2=Busan*,3=Daegu", Items(list.Items));
         }
 
         [Fact]
@@ -57,8 +57,14 @@ namespace Velveria.Framework.Tests
             DropDownList list = new DropDownList();
             ObjectLib.Makeddl(Table(), list, "2", true, "선택", "");
             Assert.Equal("선택=,Seoul=1,Busan=2*,Daegu=3", Items(list.Items));
-            ObjectLib.Makeddl(Set(), 1, 0, list, "1", false, null, null);
+            ObjectLib.Makeddl(Set(), 0, 1, list, "1", false, null, null);
             Assert.Equal("Seoul=1*,Busan=2,Daegu=3", Items(list.Items));
+            ObjectLib.Makeddl(Set(), 0, 1, list, false, null, null);
+            Assert.Equal("Seoul=1,Busan=2,Daegu=3", Items(list.Items));
+            ObjectLib.Makeddl(Table(), 0, 1, list, "2", false, null, null);
+            Assert.Equal("Seoul=1,Busan=2*,Daegu=3", Items(list.Items));
+            ObjectLib.Makeddl(Table(), 0, 1, list, false, null, null);
+            Assert.Equal("Seoul=1,Busan=2,Daegu=3", Items(list.Items));
             ObjectLib.Makeddl(Table().Select("code > '1'"), list, "3", false, null, null);
             Assert.Equal("Busan=2,Daegu=3*", Items(list.Items));
         }
@@ -71,6 +77,12 @@ namespace Velveria.Framework.Tests
             Assert.Equal("All=*,Seoul=1,Busan=2,Daegu=3", Items(select.Items));
             ObjectLib.Makeddl(Set(), select, "3", false, null, null);
             Assert.Equal("Seoul=1,Busan=2,Daegu=3*", Items(select.Items));
+            ObjectLib.Makeddl(Set(), 0, 1, select, false, null, null);
+            Assert.Equal("Seoul=1,Busan=2,Daegu=3", Items(select.Items));
+            ObjectLib.Makeddl(Table(), 0, 1, select, "2", false, null, null);
+            Assert.Equal("Seoul=1,Busan=2*,Daegu=3", Items(select.Items));
+            ObjectLib.Makeddl(Table(), 0, 1, select, false, null, null);
+            Assert.Equal("Seoul=1,Busan=2,Daegu=3", Items(select.Items));
         }
 
         [Fact]
@@ -79,8 +91,10 @@ namespace Velveria.Framework.Tests
             RadioButtonList radio = new RadioButtonList();
             ObjectLib.MakeRdbl(Table(), radio, "3", false, null, null);
             Assert.Equal("Seoul=1,Busan=2,Daegu=3*", Items(radio.Items));
-            ObjectLib.MakeRdbl(Table(), 1, 0, radio, true, "None", "0");
+            ObjectLib.MakeRdbl(Table(), 0, 1, radio, true, "None", "0");
             Assert.Equal("None=0,Seoul=1,Busan=2,Daegu=3", Items(radio.Items));
+            ObjectLib.MakeRdbl(Table(), 0, 1, radio, "1", false, null, null);
+            Assert.Equal("Seoul=1*,Busan=2,Daegu=3", Items(radio.Items));
         }
 
         [Fact]
