@@ -20,26 +20,31 @@ namespace Velveria.Framework.Util
 
             string strClear = string.Empty;
 
-            // The existence check and the write are separate steps; two concurrent calls can both
-            // take either branch.
-            if (fileinfo.Exists != true)
+            // One call at a time, so the existence check and the write act as one step and
+            // concurrent calls neither overwrite nor lock out each other.
+            lock (writeLock)
             {
-                using (StreamWriter ss = new StreamWriter(filename))
+                if (fileinfo.Exists != true)
                 {
-                    strClear = string.Format("[{0}] : {1}", writeTime, str);
-                    ss.WriteLine(strClear);
-                    ss.Close();
+                    using (StreamWriter ss = new StreamWriter(filename))
+                    {
+                        strClear = string.Format("[{0}] : {1}", writeTime, str);
+                        ss.WriteLine(strClear);
+                        ss.Close();
+                    }
                 }
-            }
-            else
-            {
-                using (StreamWriter ss = File.AppendText(filename))
+                else
                 {
-                    strClear = string.Format("[{0}] : {1}", writeTime, str);
-                    ss.WriteLine(strClear);
-                    ss.Close();
+                    using (StreamWriter ss = File.AppendText(filename))
+                    {
+                        strClear = string.Format("[{0}] : {1}", writeTime, str);
+                        ss.WriteLine(strClear);
+                        ss.Close();
+                    }
                 }
             }
         }
+
+        private static readonly object writeLock = new object();
     }
 }

@@ -23,25 +23,26 @@ namespace Velveria.Framework.Util
 
             try
             {
-                SmtpClient SmtpServer = new SmtpClient("smtp.live.com");
-
-                MailMessage mail = new MailMessage();
-
-                mail.From = new MailAddress("sender@mail.example");
-                mail.To.Add(email);
-                mail.Subject = title;
-                mail.IsBodyHtml = true;
-                string htmlBody;
-                htmlBody = body;
-                mail.Body = htmlBody;
-
+                using (SmtpClient SmtpServer = new SmtpClient("smtp.live.com"))
+                using (MailMessage mail = new MailMessage())
+                {
+                    mail.From = new MailAddress("sender@mail.example");
+                    mail.To.Add(email);
+                    mail.Subject = title;
+                    mail.IsBodyHtml = true;
+                    string htmlBody;
+                    htmlBody = body;
+                    mail.Body = htmlBody;
 
 
-                SmtpServer.Port = 587;
-                SmtpServer.UseDefaultCredentials = false;
-                SmtpServer.Credentials = new System.Net.NetworkCredential("sender@mail.example", "YOUR_SMTP_PASSWORD");
-                SmtpServer.EnableSsl = true;
-                SmtpServer.Send(mail);
+
+                    SmtpServer.Port = 587;
+                    SmtpServer.UseDefaultCredentials = false;
+                    // The account's password comes from the MsSmtpPassword appSetting.
+                    SmtpServer.Credentials = new System.Net.NetworkCredential("sender@mail.example", ConfigurationManager.AppSettings["MsSmtpPassword"]);
+                    SmtpServer.EnableSsl = true;
+                    SmtpServer.Send(mail);
+                }
 
                 intResult = 1;
                 
@@ -63,22 +64,24 @@ namespace Velveria.Framework.Util
         public void sendLocalSmtp(string _receiverMail, string _senderEmail, string _senderName,
             string _title, string _body, int _port)
         {
-            MailMessage message = new MailMessage();
+            using (MailMessage message = new MailMessage())
+            {
+                message.From = new MailAddress(_senderEmail, _senderName, System.Text.Encoding.UTF8);
+                message.To.Add(_receiverMail);
+                message.Subject = _title;
+                message.SubjectEncoding = System.Text.Encoding.UTF8;
+                message.Body = _body;
+                message.IsBodyHtml = true;
 
-            message.From = new MailAddress(_senderEmail, _senderName, System.Text.Encoding.UTF8);
-            message.To.Add(_receiverMail);
-            message.Subject = _title;
-            message.SubjectEncoding = System.Text.Encoding.UTF8;
-            message.Body = _body;
-            message.IsBodyHtml = true;
 
-
-            // The host comes from the LocalSmtpHost appSetting; no TLS.
-            SmtpClient smtp = new SmtpClient(ConfigurationManager.AppSettings["LocalSmtpHost"], _port);
-
-            smtp.UseDefaultCredentials = false;
-            smtp.EnableSsl = false;
-            smtp.Send(message);
+                // The host comes from the LocalSmtpHost appSetting; no TLS.
+                using (SmtpClient smtp = new SmtpClient(ConfigurationManager.AppSettings["LocalSmtpHost"], _port))
+                {
+                    smtp.UseDefaultCredentials = false;
+                    smtp.EnableSsl = false;
+                    smtp.Send(message);
+                }
+            }
 
         }
         #endregion
@@ -99,22 +102,25 @@ namespace Velveria.Framework.Util
             int intResult = 1;
             try
             {
-                MailMessage message = new MailMessage();
+                using (MailMessage message = new MailMessage())
+                {
+                    message.From = new MailAddress(_senderEmail, _senderEmail, System.Text.Encoding.UTF8);
+                    message.To.Add(_receiverMail);
+                    message.Subject = _title;
+                    message.SubjectEncoding = System.Text.Encoding.UTF8;
+                    message.Body = _body;
+                    message.IsBodyHtml = true;
+                    message.BodyEncoding = System.Text.Encoding.UTF8;
 
-                message.From = new MailAddress(_senderEmail, _senderEmail, System.Text.Encoding.UTF8);
-                message.To.Add(_receiverMail);
-                message.Subject = _title;
-                message.SubjectEncoding = System.Text.Encoding.UTF8;
-                message.Body = _body;
-                message.IsBodyHtml = true;
-                message.BodyEncoding = System.Text.Encoding.UTF8;
-
-                SmtpClient smtp2 = new SmtpClient("smtp.gmail.com", 587);
-                smtp2.UseDefaultCredentials = false;
-                smtp2.EnableSsl = true;
-                smtp2.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp2.Credentials = new NetworkCredential(_senderEmail, _senderPwd);
-                smtp2.Send(message);
+                    using (SmtpClient smtp2 = new SmtpClient("smtp.gmail.com", 587))
+                    {
+                        smtp2.UseDefaultCredentials = false;
+                        smtp2.EnableSsl = true;
+                        smtp2.DeliveryMethod = SmtpDeliveryMethod.Network;
+                        smtp2.Credentials = new NetworkCredential(_senderEmail, _senderPwd);
+                        smtp2.Send(message);
+                    }
+                }
                 intResult = 500;
             }
             catch (Exception e)

@@ -7,7 +7,8 @@ namespace Velveria.Framework.Util
     public class NetLib
     {
         /// <summary>
-        /// Decodes as UTF-8 whatever the page declares; errors throw and leave the streams open.
+        /// Decodes as UTF-8 whatever the page declares; errors throw, and the streams are closed
+        /// either way.
         /// </summary>
         public static string WebReader(string strUrl)
         {
@@ -15,10 +16,15 @@ namespace Velveria.Framework.Util
 
             Stream resultStr = new WebClient().OpenRead(strUrl);
             StreamReader reader = new StreamReader(resultStr, Encoding.UTF8);
-            strData = reader.ReadToEnd();
-
-            resultStr.Close();
-            reader.Close();
+            try
+            {
+                strData = reader.ReadToEnd();
+            }
+            finally
+            {
+                resultStr.Close();
+                reader.Close();
+            }
 
             return strData;
         }

@@ -5,7 +5,7 @@ namespace Velveria.Framework.Util
     using System.Text.RegularExpressions;
     using System.Web;
     using System.Text;
-    using System.Data.SqlTypes;
+    using System.Globalization;
     using System.Security.Cryptography;
 
     public class StringLib
@@ -55,7 +55,7 @@ namespace Velveria.Framework.Util
                 str = str.Replace("&", "&amp;");
                 str = str.Replace("<", "&lt;");
                 str = str.Replace(">", "&gt;");
-                str = str.Replace("'", "''");
+                str = str.Replace("'", "&#39;");
             }
             return str;
         }
@@ -184,8 +184,9 @@ namespace Velveria.Framework.Util
         }
 
         /// <summary>
-        /// 문자열에 SQL Injection을 방지하기 위하여 싱글콟, 더블콟, 하이픈 2개 제거 오직에 계시지 않음
-        /// 특히, 사용자에게 받는 값을 직접 쿼리에 접근하는 경우에는 반드시 활용되어야 함
+        /// 문자열에서 싱글쿼트, 더블쿼트, &lt;, &gt;, 하이픈 2개(--), %, / 를 제거
+        /// SQL Injection을 막지는 못하므로, 사용자에게 받는 값을 쿼리에 넣을 때는 문자열로 잇지 말고
+        /// 반드시 SqlParameter로 넘길 것 (DataValue의 Dac처럼 저장 프로시저의 파라미터로)
         /// ex) StringLib.ParameterInjection(Request.QueryString["id"])
         /// </summary>
         /// <param name="strObj"></param>
@@ -212,7 +213,7 @@ namespace Velveria.Framework.Util
         {
             int i = 0;
             string strData = strObj;
-            string[] arrStr = { @"""", "<", ">", "--", "%", "/", "`" };
+            string[] arrStr = { "'", @"""", "<", ">", "--", "%", "/", "`" };
             for (int j = 0; j < arrStr.Length; j++)
             {
                 if (strData.IndexOf(arrStr[j]) > -1)
@@ -239,7 +240,7 @@ namespace Velveria.Framework.Util
         {
             int i = 0;
             string strData = strObj;
-            string[] arrStr = { @"""", "</", "/>", "--", "%", "/", "`" };
+            string[] arrStr = { "'", @"""", "</", "/>", "--", "%", "/", "`" };
             for (int j = 0; j < arrStr.Length; j++)
             {
                 if (strData.IndexOf(arrStr[j]) > -1)
@@ -290,7 +291,7 @@ namespace Velveria.Framework.Util
                 for (int i = 0; i < str.Length; i++)
                 {
                     chrVar = Convert.ToChar(str.Substring(i, 1));
-                    if (!Char.IsNumber(chrVar))
+                    if (chrVar < '0' || chrVar > '9')
                     {
                         result = false;
                         break;
@@ -550,9 +551,11 @@ namespace Velveria.Framework.Util
         /// <returns></returns>
         public static int CheckParameter(bool blnNull, bool blnPopUp, string strParameter, int intDefault)
         {
+            // 숫자로만 되어 있고 int 범위 안의 값만 받음
+            int intValue;
             if (!blnNull)
             {
-                if (!isNumeric(strParameter))
+                if (!int.TryParse(strParameter, NumberStyles.None, CultureInfo.InvariantCulture, out intValue))
                 {
                     if (blnPopUp)
                     {
@@ -566,7 +569,7 @@ namespace Velveria.Framework.Util
             }
             if (blnNull)
             {
-                if (!isNumeric(strParameter))
+                if (!int.TryParse(strParameter, NumberStyles.None, CultureInfo.InvariantCulture, out intValue))
                 {
                     if (!isNumeric(intDefault.ToString()))
                     {
@@ -912,19 +915,16 @@ namespace Velveria.Framework.Util
             int pos2 = 0;
 
             pos = strBase.IndexOf(strQualifier, pos2);
-            while (pos > 0)
+            while (pos >= 0)
             {
                 alist.Add(strBase.Substring(pos2, strBase.IndexOf(strQualifier, pos2) - pos2));
                 pos2 = pos + strQualifier.Length;
                 pos = strBase.IndexOf(strQualifier, pos2);
             }
 
-            if (alist.Count > 0)
+            if (strBase.Substring(pos2).Length > 0)
             {
-                if (strBase.Substring(pos2).Length > 0)
-                {
-                    alist.Add(strBase.Substring(pos2));
-                }
+                alist.Add(strBase.Substring(pos2));
             }
 
             string[] strRes = new string[alist.Count];
@@ -953,10 +953,9 @@ namespace Velveria.Framework.Util
             DateTime gnTime = DateTime.Now;
             string cdKeyValue = gnTime.Year.ToString() + ConvertCipher(gnTime.Month, 2) + ConvertCipher(gnTime.Day, 2);
             cdKeyValue += ConvertCipher(gnTime.Hour, 2) + ConvertCipher(gnTime.Minute, 2) + ConvertCipher(gnTime.Second, 2);
-            Random ramDomKey = new Random();
             for (int i = cdKeyValue.Length; i <= 23; i++)
             {
-                cdKeyValue += SqlInt32.Mod((600 * (ramDomKey.Next(i + 1) * gnTime.Second) + 1), 9).ToString();
+                cdKeyValue += SecureRandomNext(10).ToString();
             }
             return cdKeyValue;
         }
@@ -1098,7 +1097,7 @@ namespace Velveria.Framework.Util
 
             if (source.Length > endIdx)
             {
-                source = source.Substring(startIdx, endIdx);
+                source = source.Substring(startIdx, endIdx - startIdx);
                 if (!String.IsNullOrEmpty(footer))
                 {
                     source += footer;
@@ -1637,7 +1636,7 @@ namespace Velveria.Framework.Util
                     {
                         doInputText += "*";
                     }
-                    strInputText = strInputText.ToLower().Replace(strAbuseword.ToLower(), doInputText);
+                    strInputText = Regex.Replace(strInputText, Regex.Escape(strAbuseword), doInputText, RegexOptions.IgnoreCase);
                 }
             }
 

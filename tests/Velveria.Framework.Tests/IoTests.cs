@@ -61,6 +61,11 @@ namespace Velveria.Framework.Tests
             Assert.Equal(2, lines.Length);
             Assert.Matches(@"^\[\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}:\d{3}\] : first$", lines[0]);
             Assert.EndsWith("] : second", lines[1]);
+
+            // Requests log at the same time, the first of them before the day's file exists.
+            string together = name + "-together";
+            Parallel.For(0, 100, i => new LogLib().WriteLog(together, "line " + i));
+            Assert.Equal(100, File.ReadAllLines(folder.Replace(name, together) + DateTime.Today.ToString("yyyyMMdd") + ".log").Length);
         }
 
         [Fact]

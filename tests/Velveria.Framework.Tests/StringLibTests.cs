@@ -33,7 +33,8 @@ namespace Velveria.Framework.Tests
             Assert.Equal("abcdefgh", StringLib.ParameterInjection("a'b\"c<d>e--f%g/h"));
             Assert.Equal("ab/c", StringLib.ParameterInjection2("a'b/c--"));
             Assert.True(StringLib.isParameterInjection("a/b"));
-            Assert.False(StringLib.isParameterInjection("it's"));
+            Assert.True(StringLib.isParameterInjection("it's"));
+            Assert.True(StringLib.isParameterInjection2("it's"));
             Assert.False(StringLib.isParameterInjection2("<b>"));
             Assert.True(StringLib.isParameterInjection2("</b>"));
         }
@@ -93,12 +94,15 @@ namespace Velveria.Framework.Tests
             Assert.Equal("가나..", StringLib.SplitString("가나다abc", 5, ".."));
             Assert.Equal(" Hello...", StringLib.Substring("<b>Hello</b> world", 6, "..."));
             Assert.Equal("<b>H", StringLib.Substring("<b>Hello</b>", 4, true, ""));
+            Assert.Equal("234...", StringLib.Substring("0123456789", 2, 5, true, "..."));
         }
 
         [Fact]
         public void MakesKeys()
         {
             Assert.Matches("^[0-9]{24}$", StringLib.UniqueKeyMake());
+            // The ten digits after the time are random, not only 1, 4 or 7.
+            Assert.Matches("[0235689]", StringLib.UniqueKeyMake().Substring(14));
             Assert.Matches("^[A-Z0-9]{8}$", StringLib.RandomKeyMake(8));
             Assert.Matches("^[A-HJ-NP-Z2-9]{40}$", StringLib.RandomKeyMakeNotZero(40));
             Assert.Matches("^[0-9]{6}$", StringLib.RandomKeyNumMake(6));
@@ -123,7 +127,7 @@ namespace Velveria.Framework.Tests
             string encoded = StringLib.HtmlEncoding("<a href='x'>&\"");
             Assert.Equal("&lt;a href=&#39;x&#39;&gt;&amp;&quot;", encoded);
             Assert.Equal("<a href='x'>&\"", StringLib.HtmlDecoding(encoded));
-            Assert.Equal("&lt;b&gt;it''s", StringLib.HtmlDisplay("<b>it's"));
+            Assert.Equal("&lt;b&gt;it&#39;s", StringLib.HtmlDisplay("<b>it's"));
             Assert.Equal("&lt;b&gt;", StringLib.ConvertTag("<b>"));
             Assert.Equal("[]x[]", StringLib.ReplaceHtmlTag("<b>x</b>", "[]"));
             Assert.Equal("a<br>b", StringLib.MakeBr("a\nb"));
@@ -137,7 +141,7 @@ namespace Velveria.Framework.Tests
             Assert.Equal("A Bad day", StringLib.doAbuseFilter(1, "A Bad day"));
             application["Abuse_1"] = "bad:worse";
             application["Abuse_2"] = "ugly";
-            Assert.Equal("a *** day", StringLib.doAbuseFilter(1, "A Bad day"));
+            Assert.Equal("A *** day", StringLib.doAbuseFilter(1, "A Bad day"));
             Assert.Equal("bad ****", StringLib.doAbuseFilter(2, "bad ugly"));
             Assert.Equal("*** ****", StringLib.doAbuseFilter(0, "bad ugly"));
         }
