@@ -8,11 +8,6 @@ namespace Velveria.Framework.Tests
 {
     public class GlobalMgrTests
     {
-        private static void ResetFlags()
-        {
-            GlobalMgr.isLocal = GlobalMgr.isDev = GlobalMgr.isAlpha = GlobalMgr.isBeta = GlobalMgr.isLive = false;
-        }
-
         [Theory]
         [InlineData("http://local-web.sample-portal.example/", "http://local-", "local")]
         [InlineData("http://dev-web.sample-portal.example/beta-page.aspx", "http://dev-", "dev")]
@@ -22,7 +17,6 @@ namespace Velveria.Framework.Tests
         [InlineData("http://web.sample-portal.example/dev-page.aspx?env=local-", "http://", "live")]
         public void StartSetsTheEnvironmentAndDomains(string url, string prefix, string environment)
         {
-            ResetFlags();
             HttpApplicationState application = WebContext.Begin(url).Application;
 
             bool[] flags = { GlobalMgr.isLocal, GlobalMgr.isDev, GlobalMgr.isAlpha, GlobalMgr.isBeta, GlobalMgr.isLive };
