@@ -7,6 +7,7 @@ using System.Net;
 using System.Reflection;
 
 using Velveria.Framework.DataValue.Log;
+using Velveria.Framework.Manager;
 
 
 namespace Velveria.Framework.Util
@@ -50,9 +51,9 @@ namespace Velveria.Framework.Util
             catch (Exception e)
             {
                 // Records the caller's method name and type, taken from stack frame 1.
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message,
                         "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
-                intResult = -80000;
+                intResult = (int)EnumMgr.ErrorCode.frameworkExeption;
             }
 
             return intResult;
@@ -126,7 +127,7 @@ namespace Velveria.Framework.Util
             catch (Exception e)
             {
                 intResult = -1;
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message,
                         "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
             }
 

@@ -84,7 +84,7 @@ namespace Velveria.Framework.DataValue.App
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // -1 for the shop marks an exception, unlike the 0 used when the procedure returns
                 // no shop.
                 shop_idx = -1;
@@ -93,7 +93,7 @@ namespace Velveria.Framework.DataValue.App
                 // The shop name is empty rather than null on failure, while nowDate and the cert
                 // key are null; callers must handle both.
                 shop_name = string.Empty;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
 
         }
@@ -179,7 +179,7 @@ namespace Velveria.Framework.DataValue.App
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 shop_idx = -1;
                 shop_name = "";
                 // Minute outputs become -1 on an exception, while a NULL from a successful call
@@ -195,7 +195,7 @@ namespace Velveria.Framework.DataValue.App
                 // only method that exposes it.
                 error = ex.Message;
                 exchange_yn = "";
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
 
         }
@@ -275,7 +275,7 @@ namespace Velveria.Framework.DataValue.App
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 shop_idx = -1;
                 // On failure the strings here are null, not empty as in Check_Update; callers that
                 // share handling must allow for both.
@@ -288,7 +288,7 @@ namespace Velveria.Framework.DataValue.App
                 open_exchange_popup = null;
                 exchange_yn = null;
                 // -80000 matches the logged code and the other methods' failure value.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -329,9 +329,9 @@ namespace Velveria.Framework.DataValue.App
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // Settings failures return the shared -80000 code and change nothing here.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -364,7 +364,7 @@ namespace Velveria.Framework.DataValue.App
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // Null means the lookup failed and was logged; an empty table means no version row
                 // was found.
                 return null;

@@ -54,10 +54,10 @@ namespace Velveria.Framework.DataValue.AppSetting
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 // -80000 is both the logged code and the return value. The procedure's own codes
                 // should not reuse it.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
     }

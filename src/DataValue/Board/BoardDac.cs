@@ -65,7 +65,7 @@ namespace Velveria.Framework.DataValue.Board
                 // The error is logged with the caller's name taken from stack frame 1, so the row
                 // names whoever called this method. A failure inside the logging call itself
                 // propagates.
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name+ "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name+ "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }
@@ -111,7 +111,7 @@ namespace Velveria.Framework.DataValue.Board
             catch (Exception ex)
             {
                 Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }

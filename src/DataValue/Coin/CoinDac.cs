@@ -56,7 +56,7 @@ namespace Velveria.Framework.DataValue.Coin
             {
                 // Frame 1 names the caller of this method and its class, so the log records who
                 // asked rather than this data access method.
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -95,7 +95,7 @@ namespace Velveria.Framework.DataValue.Coin
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -134,7 +134,7 @@ namespace Velveria.Framework.DataValue.Coin
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -169,7 +169,7 @@ namespace Velveria.Framework.DataValue.Coin
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -219,7 +219,7 @@ namespace Velveria.Framework.DataValue.Coin
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -227,7 +227,7 @@ namespace Velveria.Framework.DataValue.Coin
                 // of zero.
                 exchangeCoin = -1;
                 totalCoin = -1;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -269,7 +269,7 @@ namespace Velveria.Framework.DataValue.Coin
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -322,7 +322,7 @@ namespace Velveria.Framework.DataValue.Coin
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption,
                                       new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name,
                                       ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
@@ -331,7 +331,7 @@ namespace Velveria.Framework.DataValue.Coin
                 totalCoin = -1;
                 shopName = "";
                 shopIdx = -1;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 

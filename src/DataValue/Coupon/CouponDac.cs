@@ -78,7 +78,7 @@ namespace Velveria.Framework.DataValue.Coupon
                 // Logs with code -80000, the calling method and its class from stack frame 1, and
                 // this method's own name. Callers get -80000 or null instead of an exception, so
                 // they must check the return value.
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1,true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1,true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // An out parameter must be assigned on every path; 0 pages marks the failure along
                 // with the null table.
                 totalpage = 0;
@@ -116,7 +116,7 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // Null rather than an empty table is the only failure signal, so callers must
                 // null-check before reading rows.
                 return null;
@@ -153,7 +153,7 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // Same convention as the other readers: null means the query failed and was
                 // logged.
                 return null;
@@ -203,12 +203,12 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // 0 is the coupon id given back whenever the call fails.
                 coupon_idx = 0;
                 // -80000 is the same code written to the log, so callers can tell an exception
                 // apart from codes the procedure returns.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -254,10 +254,10 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // On failure the result code is also -80000, matching the integer-returning
                 // methods, and the table is null.
-                resultCode = -80000;
+                resultCode = (int)EnumMgr.ErrorCode.frameworkExeption;
                 return null;
             }
         }
@@ -307,8 +307,8 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
-                resultCode = -80000;
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                resultCode = (int)EnumMgr.ErrorCode.frameworkExeption;
                 return null;
             }
         }
@@ -353,7 +353,7 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 totalpage = 0;
                 return null;
             }
@@ -397,9 +397,9 @@ namespace Velveria.Framework.DataValue.Coupon
             catch (Exception ex)
             {
                 LogDac objdac = new LogDac();
-                objdac.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // -80000 signals an exception, distinct from any code the procedure returns.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 

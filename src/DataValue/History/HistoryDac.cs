@@ -65,7 +65,7 @@ namespace Velveria.Framework.DataValue.History
                 // The logged caller name comes from the stack frame one level up, so it names
                 // whoever called this method. The last method name field records this method
                 // itself.
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 // Out parameters must be assigned on every path. A zero page count together with a
                 // null table marks the failure.
                 totalpage = 0;
@@ -105,7 +105,7 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 // Both outputs are zeroed on failure, so a SumCoin of 0 cannot tell "no donations"
                 // apart from an error. Check whether the table is null instead.
@@ -140,7 +140,7 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }
@@ -171,7 +171,7 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }
@@ -211,10 +211,10 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 // Shares the value used as the log code. A caller cannot tell this failure apart
                 // from a procedure that itself returns -80000.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -242,8 +242,8 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -273,10 +273,10 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 // The same fixed error code as the other methods. The exception message goes only
                 // to the log.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -304,8 +304,8 @@ namespace Velveria.Framework.DataValue.History
             }
             catch (Exception ex)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new System.Diagnostics.StackFrame(1, true).GetMethod().Name + "|" + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 

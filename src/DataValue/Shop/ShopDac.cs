@@ -89,7 +89,7 @@ namespace Velveria.Framework.DataValue.Shop
                 // The log row records the caller's method and class name, read from stack frame 1,
                 // together with the exception message. If this logging call throws too, the
                 // exception leaves the catch block and reaches the caller.
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 // An out parameter must be assigned on every path. Zero pages together with a null
                 // table is how callers can tell a failed query from an empty page.
                 totalpage = 0;
@@ -144,7 +144,7 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return null;
             }
         }
@@ -194,7 +194,7 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return null;
             }
         }
@@ -242,7 +242,7 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }
@@ -284,8 +284,8 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -324,8 +324,8 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -374,7 +374,7 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 TotalPage = 0;
                 Avg = 0;
                 tcnt = 0;
@@ -420,7 +420,7 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return null;
             }
         }
@@ -461,8 +461,8 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -508,8 +508,8 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -558,9 +558,9 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 ReportCnt = -1;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -603,8 +603,8 @@ namespace Velveria.Framework.DataValue.Shop
             catch (Exception ex)
             {
                 Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
-                return -80000;
+                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 

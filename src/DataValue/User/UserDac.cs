@@ -89,7 +89,7 @@ namespace Velveria.Framework.DataValue.User
                 // StackFrame(1) names the calling method and GetFrame(1) its declaring type,
                 // giving "Method|Type". The current method name is passed separately. If this log
                 // write throws, the exception escapes to the caller.
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // C# requires every out parameter to be set on this path too. Zero and empty here
                 // mean "no data", not values from the procedure.
@@ -99,7 +99,7 @@ namespace Velveria.Framework.DataValue.User
 
                 // -80000 marks a failure on the .NET side, as distinct from a result code returned
                 // by the procedure.
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -147,13 +147,13 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // Both out values must be assigned before returning from the catch.
                 auth_count = 0;
                 block_endDate = string.Empty;
 
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -190,9 +190,9 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -225,7 +225,7 @@ namespace Velveria.Framework.DataValue.User
             {
                 // Logged with the same -80000 code as the int-returning methods, although the
                 // caller only sees null.
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 return null;
             }
@@ -253,7 +253,7 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 return null;
             }
@@ -315,12 +315,12 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // 0 here only signals failure alongside -80000. Callers should test the return
                 // code, not this index.
                 u_idx = 0;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -360,11 +360,11 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // On exception the result code goes out through the parameter, because the return
                 // value is null.
-                resultCode = -80000;
+                resultCode = (int)EnumMgr.ErrorCode.frameworkExeption;
                 u_idx = 0;
                 return null;
             }
@@ -423,9 +423,9 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
-                resultcode = -80000;
+                resultcode = (int)EnumMgr.ErrorCode.frameworkExeption;
                 return resultcode;
             }
         }
@@ -472,11 +472,11 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
                 
                 // 0 only accompanies the -80000 failure code.
                 prev_u_idx = 0;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
 
         }
@@ -517,12 +517,12 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // On exception u_idx is -2, not 0 as in the other methods. Callers that branch on
                 // this value depend on -2.
                 u_idx = -2;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
 
         }
@@ -561,9 +561,9 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -594,9 +594,9 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -637,9 +637,9 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -680,12 +680,12 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // Empty on exception, so it can't be told apart from an unset date without the
                 // -80000 code.
                 DeleteDate = "";
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -718,9 +718,9 @@ namespace Velveria.Framework.DataValue.User
             }
             catch(Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
 
@@ -747,7 +747,7 @@ namespace Velveria.Framework.DataValue.User
             }
             catch(Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 return null;
             }
@@ -773,7 +773,7 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 return null;
             }
@@ -800,7 +800,7 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 return null;
             }
@@ -846,12 +846,12 @@ namespace Velveria.Framework.DataValue.User
             }
             catch (Exception e)
             {
-                new LogDac().Usp_Web_Log_insert(-80000, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, e.Message, "Framework", "Exception", MethodBase.GetCurrentMethod().Name, "", "", "");
 
                 // Set so the out parameter is assigned on the failure path. An empty password here
                 // always comes with -80000.
                 newPwd = string.Empty;
-                return -80000;
+                return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
         #endregion
