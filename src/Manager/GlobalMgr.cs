@@ -24,7 +24,7 @@ namespace Velveria.Framework.Manager
 
             bool isSSL = false;
 
-            remoteAddr = HttpContext.Current.Request.Url.Host;
+            requestHost = HttpContext.Current.Request.Url.Host;
 
             if (HttpContext.Current.Request.Url.Port == 443) isSSL = true;
 
@@ -33,22 +33,22 @@ namespace Velveria.Framework.Manager
             // Checks run in order and the first match wins, so a host containing both "dev-" and
             // "beta-" counts as dev. Only the host name is matched, not the path or query.
             isLocal = isDev = isAlpha = isBeta = isLive = false;
-            if (remoteAddr.ToLower().IndexOf("local-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
+            if (requestHost.ToLower().IndexOf("local-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 isLocal = true;
                 env = "local-";
             }
-            else if(remoteAddr.ToLower().IndexOf("dev-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
+            else if(requestHost.ToLower().IndexOf("dev-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 isDev = true;
                 env = "dev-";
             }
-            else if (remoteAddr.ToLower().IndexOf("alpha-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
+            else if (requestHost.ToLower().IndexOf("alpha-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 isAlpha = true;
                 env = "alpha-";
             }
-            else if (remoteAddr.ToLower().IndexOf("beta-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
+            else if (requestHost.ToLower().IndexOf("beta-".ToLower(), 0, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 isBeta = true;
                 env = "beta-";
@@ -168,7 +168,7 @@ namespace Velveria.Framework.Manager
         /// Static and shared by all requests, so the flags reflect whichever request last ran
         /// Start; Start clears them first, so only one is true.
         /// </summary>
-        private static string remoteAddr = string.Empty;
+        private static string requestHost = string.Empty;
         public static bool isLocal = false;
         public static bool isDev = false;
         public static bool isAlpha = false;
