@@ -61,11 +61,11 @@ namespace Velveria.Framework.DataValue.Board
             catch (Exception ex)
             {
 
-                Log.LogDac testDb = new Log.LogDac();
+                Log.LogDac objdac = new Log.LogDac();
                 // The error is logged with the caller's name taken from stack frame 1, so the row
                 // names whoever called this method. A failure inside the logging call itself
                 // propagates.
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name+ "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name+ "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }
@@ -110,8 +110,8 @@ namespace Velveria.Framework.DataValue.Board
             }
             catch (Exception ex)
             {
-                Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }

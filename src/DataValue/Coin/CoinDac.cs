@@ -45,11 +45,11 @@ namespace Velveria.Framework.DataValue.Coin
                     // after ExecuteDataTable returns.
                     db.Parameters.Add("@totalpage", SqlDbType.Int).Direction = ParameterDirection.Output;
 
-                    DataTable ds = ExecuteDataTable(db);
+                    DataTable dt = ExecuteDataTable(db);
                     // Convert.ToInt32 turns a null output into 0, but a DBNull output throws,
                     // which lands in the catch and yields null with totalpage 0.
                     totalpage = Convert.ToInt32(db.Parameters["@totalpage"].Value);
-                    return ds;
+                    return dt;
                 }
             }
             catch (Exception ex)
@@ -85,12 +85,12 @@ namespace Velveria.Framework.DataValue.Coin
                     db.Parameters.AddWithValue("@page", page);
                     db.Parameters.Add("@totalpage", SqlDbType.Int).Direction = ParameterDirection.Output;
 
-                    DataTable ds = ExecuteDataTable(db);
+                    DataTable dt = ExecuteDataTable(db);
                     totalpage = Convert.ToInt32(db.Parameters["@totalpage"].Value);
                     // The using block also disposes the agent, so this close is repeated on
                     // success and skipped on the exception path.
                     db.ConnectionClose();
-                    return ds;
+                    return dt;
                 }
             }
             catch (Exception ex)
@@ -126,10 +126,10 @@ namespace Velveria.Framework.DataValue.Coin
                     db.Parameters.AddWithValue("@page", page);
                     db.Parameters.Add("@totalpage", SqlDbType.Int).Direction = ParameterDirection.Output;
 
-                    DataTable ds = ExecuteDataTable(db);
+                    DataTable dt = ExecuteDataTable(db);
                     totalpage = Convert.ToInt32(db.Parameters["@totalpage"].Value);
                     db.ConnectionClose();
-                    return ds;
+                    return dt;
                 }
             }
             catch (Exception ex)
@@ -161,10 +161,10 @@ namespace Velveria.Framework.DataValue.Coin
                     db.Parameters.AddWithValue("@page", page);
                     db.Parameters.Add("@totalpage", SqlDbType.Int).Direction = ParameterDirection.Output;
 
-                    DataTable ds = ExecuteDataTable(db);
+                    DataTable dt = ExecuteDataTable(db);
                     totalpage = Convert.ToInt32(db.Parameters["@totalpage"].Value);
                     db.ConnectionClose();
-                    return ds;
+                    return dt;
                 }
             }
             catch (Exception ex)

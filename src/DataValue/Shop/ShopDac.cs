@@ -85,11 +85,11 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
                 // The log row records the caller's method and class name, read from stack frame 1,
                 // together with the exception message. If this logging call throws too, the
                 // exception leaves the catch block and reaches the caller.
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 // An out parameter must be assigned on every path. Zero pages together with a null
                 // table is how callers can tell a failed query from an empty page.
                 totalpage = 0;
@@ -143,8 +143,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return null;
             }
         }
@@ -193,8 +193,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return null;
             }
         }
@@ -241,8 +241,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 totalpage = 0;
                 return null;
             }
@@ -283,8 +283,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
@@ -323,8 +323,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
@@ -373,8 +373,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 TotalPage = 0;
                 Avg = 0;
                 tcnt = 0;
@@ -419,8 +419,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return null;
             }
         }
@@ -460,8 +460,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
@@ -507,8 +507,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
@@ -557,8 +557,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 ReportCnt = -1;
                 return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
@@ -602,8 +602,8 @@ namespace Velveria.Framework.DataValue.Shop
             }
             catch (Exception ex)
             {
-                Velveria.Framework.DataValue.Log.LogDac testDb = new Log.LogDac();
-                testDb.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
+                Velveria.Framework.DataValue.Log.LogDac objdac = new Log.LogDac();
+                objdac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.frameworkExeption, new StackFrame(1, true).GetMethod().Name + "|" + new StackTrace().GetFrame(1).GetMethod().ReflectedType.Name, ex.Message, "Framework", "Exception", System.Reflection.MethodBase.GetCurrentMethod().Name, "", "", "");
                 return (int)EnumMgr.ErrorCode.frameworkExeption;
             }
         }
