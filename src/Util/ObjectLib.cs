@@ -16,11 +16,11 @@ namespace Velveria.Framework.Util
 
         #region Makeddl
         /// <summary>
-        /// ʹDataSetζԻ
+        /// Fills the list from the first table of the DataSet.
         /// </summary>
-        /// <param name="ds">ݼ</param>
-        /// <param name="hddlobject">ObjectͼؼHtmlSelect</param>
-        /// <param name="selectedValue">Ĭֵf</param>
+        /// <param name="ds">data source</param>
+        /// <param name="hddlobject">HtmlSelect list to fill</param>
+        /// <param name="selectedValue">value to select</param>
         public static void Makeddl(System.Data.DataSet ds, System.Web.UI.HtmlControls.HtmlSelect hddlobject, String selectedValue)
         {
             // A null control makes the call a no-op. Callers get no signal that nothing was
@@ -66,11 +66,11 @@ namespace Velveria.Framework.Util
         }
 
         /// <summary>
-        /// ʹDataSetζԻ
+        /// Fills the list from the first table of the DataSet.
         /// </summary>
-        /// <param name="ds">ݼ</param>
-        /// <param name="ddlobject">ͼؼDropDownList</param>
-        /// <param name="selectedValue">Ĭֵ</param>
+        /// <param name="ds">data source</param>
+        /// <param name="ddlobject">DropDownList to fill</param>
+        /// <param name="selectedValue">value to select</param>
         public static void Makeddl(System.Data.DataSet ds, System.Web.UI.WebControls.DropDownList ddlobject, String selectedValue)
         {
             // A null DropDownList is skipped and the DataSet is not touched.
@@ -94,10 +94,10 @@ namespace Velveria.Framework.Util
         }
 
         /// <summary>
-        /// ʹDataSetζԻ
+        /// Fills the list from the first table of the DataSet.
         /// </summary>
-        /// <param name="ds">ݼ</param>
-        /// <param name="ddlobject">ͼؼDropDownList</param>
+        /// <param name="ds">data source</param>
+        /// <param name="ddlobject">DropDownList to fill</param>
         public static void Makeddl(System.Data.DataSet ds, System.Web.UI.WebControls.DropDownList ddlobject)
         {
             if (ddlobject != null)
